@@ -1,0 +1,23 @@
+using System;
+
+namespace SoundCheckMono.Common
+{
+	/// <summary>
+	/// Event args for when a circular geofence region is exited.
+	/// </summary>
+	public class CircularGeoRegionExitedEventArgs : EventArgs
+	{
+		/// <summary>
+		/// Carries the region that was exited when RegionExited is raised.
+		/// </summary>
+		public CircularGeoRegionExitedEventArgs (ICircularGeoRegion circularGeoRegion)
+		{
+			CircularGeoRegion = circularGeoRegion;
+		}
+		
+		public ICircularGeoRegion CircularGeoRegion {
+			get;
+			private set;
+		}
+	}
+}

@@ -1,0 +1,88 @@
+using System;
+using Android.Media;
+using SoundCheckAudio_MonoAndroid;
+
+namespace SoundCheckMono.Common
+{
+	public class VolumeMeterRecorder : INoiseLevelService, IDisposable
+	{			
+		private MediaRecorder _recorder;
+		private MicInputDbTable _dbConverter;
+		private bool _isPlaying;
+
+		public VolumeMeterRecorder ()
+		{
+			Init ();
+		}
+	
+		private void Init ()
+		{
+			if (_recorder == null) {
+				_recorder = new MediaRecorder ();
+				_dbConverter = new MicInputDbTable ();
+				_isPlaying = false;
+			}
+		}
+		
+		/// <summary>
+		/// Calling this while already recording does nothing. The recorder writes to /dev/null
+		/// because only its amplitude is read. If Start throws IllegalStateException, the flag
+		/// stays false.
+		/// </summary>
+		public void Start () 
+		{		
+			if (_isPlaying) {
+				return;
+			}
+			Init ();
+			_recorder.SetAudioSource (AudioSource.Mic);
+			_recorder.SetOutputFormat (OutputFormat.ThreeGpp);
+			_recorder.SetAudioEncoder (AudioEncoder.AmrNb);
+			_recorder.SetOutputFile ("/dev/null");
+			_recorder.Prepare ();
+			try {
+				_recorder.Start ();
+				_isPlaying = true;
+			} catch (Java.Lang.IllegalStateException e) {
+				e.PrintStackTrace ();
+			}
+		}
+		
+		public void Stop () 
+		{
+			if (_isPlaying) {
+				_recorder.Stop ();
+			}
+			_isPlaying = false;
+		}
+		
+		/// <summary>
+		/// Returns 40 when the recorder has been released. MaxAmplitude is read against the
+		/// recorder's previous reading.
+		/// </summary>
+		public int GetCurrentNoiseLeveldBSPL ()
+		{
+			if (_recorder != null) {
+				int level = _recorder.MaxAmplitude;
+				Console.WriteLine ("Recorder Value: " + level);
+				return (int) _dbConverter.ConvertVolumeLevelToDecibels (level);
+			} else {
+				return 40;
+			}
+		}
+		
+		/// <summary>
+		/// Releases the native recorder. After this, Start creates a new recorder through Init.
+		/// </summary>
+		public void Dispose () 
+		{
+			if (_recorder != null) {
+				if (_isPlaying) {
+					Stop ();
+				}
+				_recorder.Release ();
+				_recorder = null;
+			}
+		}
+	}
+}
