@@ -377,10 +377,10 @@ namespace SoundCheckAudio
 			if (!success)
 				throw new ArgumentException("channelHandle not found");
 
-			bool playing = false;
-			result = channel.isPlaying(ref playing);
+			bool paused = false;
+			result = channel.getPaused(ref paused);
 			ERRCHECK(result);
-			if (!playing)
+			if (paused)
 			{
 				result = channel.setPaused(false);
 				ERRCHECK(result);

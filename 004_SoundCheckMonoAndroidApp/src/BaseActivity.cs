@@ -5,7 +5,7 @@ using Android.Content.PM;
 using Android.Media;
 using Android.Net;
 using Android.OS;
-using Android.Telephony;
+using Android.Runtime;
 using Android.Util;
 using Android.Views;
 

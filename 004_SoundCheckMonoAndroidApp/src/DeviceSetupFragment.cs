@@ -6,7 +6,6 @@ using Android.Widget;
 using Android.Views;
 using System;
 using Android.Content.PM;
-using HockeyApp;
 using Android.Graphics;
 using SoundCheckMono.Common;
 using TinyIoC;
@@ -102,7 +101,7 @@ namespace SoundCheckMono.AndroidApp
             SelectedDevice = true;
             _Earbuds.SetImageDrawable(Resources.GetDrawable(Resource.Drawable.white_earbud));
             _Headphones.SetImageDrawable(Resources.GetDrawable(Resource.Drawable.blue_headphone));
-            listeningType = HearingTestLogic_MonoTouch.ListeningType.Earbuds;
+            listeningType = HearingTestLogic_MonoTouch.ListeningType.EarBuds;
             UpdateStates();
             TinyIoCContainer.Current.Resolve<ILogger>().LogEvent("Listening Device Selected", "Earbuds");
         }

@@ -7,7 +7,6 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using HockeyApp;
 using Java.Lang;
 using SoundCheckMono.Common;
 using TinyIoC;

@@ -21,6 +21,7 @@ namespace SoundCheckMono.AndroidApp
 		{
 			base.OnCreate(savedInstanceState);
 			SetContentView(Resource.Layout.action_drawer_layout);
+			FindViewById<NavigationView>(Resource.Id.nav_view).SetNavigationItemSelectedListener(this);
 			ShowStartPage();
 		}
         
@@ -70,7 +71,7 @@ namespace SoundCheckMono.AndroidApp
         // start a Noise Exposure check measurement
         private void StartNoiseCheckWorkflow()
         {
-            var intent = new Intent(this, typeof(NoiseCheckActivity));
+            var intent = new Intent(this, typeof(Activities.NoiseCheckActivity));
             StartActivity(intent);
         }
 

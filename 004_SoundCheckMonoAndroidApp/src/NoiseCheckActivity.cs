@@ -7,7 +7,6 @@ using Android.OS;
 using Android.Views;
 using AndroidX.ViewPager.Widget;
 using SoundCheckMono.Common;
-using SoundCheckMono.Common.Droid;
 
 namespace SoundCheckMono.AndroidApp
 {

@@ -6,7 +6,6 @@ using Android.App;
 using Android.Net;
 using TinyIoC;
 using SoundCheckMono.Common;
-using HockeyApp;
 
 namespace SoundCheckMono.AndroidApp
 {

@@ -7,11 +7,9 @@ using Android.Widget;
 using Android.Views;
 using Android.Graphics;
 using Android.Net;
-using Android.Views.InputMethods;
 using Java.Lang;
 using Android.Graphics.Drawables;
 using SoundCheckMono.AndroidApp.Views;
-using HockeyApp;
 using SoundCheckMono.Common;
 using TinyIoC;
 
@@ -28,7 +26,7 @@ namespace SoundCheckMono.AndroidApp
         private PeakLevelMeter _peakMeter;
         private Button _buttonHearingProtection;
         private ImageView _stadiumImage;
-        private NoiseCheckActivity _geoParent;
+        private Activities.NoiseCheckActivity _geoParent;
         INoiseExposure _noiseExposure;
         private NoiseCheckScreenLogic _viewLogic;
         private bool _isDisposed = false;
@@ -192,7 +190,7 @@ namespace SoundCheckMono.AndroidApp
             base.OnAttach(context);
             // The host must be a NoiseCheckActivity that also implements INoiseExposure, or these
             // casts throw.
-            _geoParent = (NoiseCheckActivity)context;
+            _geoParent = (Activities.NoiseCheckActivity)context;
             _noiseExposure = (INoiseExposure)context;
         }
         public override void OnDestroy()

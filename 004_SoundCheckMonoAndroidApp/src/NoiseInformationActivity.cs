@@ -61,7 +61,7 @@ namespace SoundCheckMono.AndroidApp
 
         private void GoBack()
         {
-            Intent intent = new Intent(Application.Context, typeof(NoiseCheckActivity));
+            Intent intent = new Intent(Application.Context, typeof(Activities.NoiseCheckActivity));
             intent.PutExtra("com.zenrovio.soundcheck.noisecheck.nocheck", true);
             // SetFlags replaces any flags already set, leaving ClearTop as the only flag.
             intent.SetFlags(ActivityFlags.ClearTop);

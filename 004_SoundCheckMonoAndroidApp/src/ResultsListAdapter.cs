@@ -4,10 +4,8 @@ using HearingTestLogic_MonoTouch;
 using System.Collections.Generic;
 using Android.Content;
 using Android.Views;
-using Android.Text.Method;
 using Android.Text;
 using Android.Util;
-using Android.Text.Style;
 
 namespace SoundCheckMono.AndroidApp
 {
@@ -52,7 +50,7 @@ namespace SoundCheckMono.AndroidApp
 			ImageView delete = view.FindViewById<ImageView> (Resource.Id.delete_test);
 			ImageView email = view.FindViewById<ImageView> (Resource.Id.email_test);
 
-			name.Text = Tests [position].Title;
+			name.Text = Tests [position].GetTitleOrAutomaticTitle ();
 			date.Text = Tests [position].Time.ToString ("G");
 
 			delete.Click += (object sender, EventArgs e) => 

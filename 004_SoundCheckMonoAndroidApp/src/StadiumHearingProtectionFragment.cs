@@ -1,4 +1,5 @@
 using Android.App;
+using Android.Content;
 using Android.Graphics;
 using Android.OS;
 using Android.Runtime;
@@ -16,7 +17,7 @@ namespace SoundCheckMono.AndroidApp
     {
         private ImageView _image;
         private TextView _topText, _middleText, _bottomText;
-        private NoiseCheckActivity _parent;
+        private Activities.NoiseCheckActivity _parent;
         private bool _isDisposed;
 
         public override void OnCreate(Bundle savedInstanceState)
@@ -44,7 +45,7 @@ namespace SoundCheckMono.AndroidApp
         {
             base.OnAttach(activity);
             // The host must be a NoiseCheckActivity, or this cast throws.
-            _parent = (NoiseCheckActivity)activity;
+            _parent = (Activities.NoiseCheckActivity)activity;
         }
 
         public override void OnTrimMemory(TrimMemory level)

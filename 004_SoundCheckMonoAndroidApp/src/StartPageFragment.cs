@@ -3,7 +3,6 @@ using Android.Graphics;
 using Android.OS;
 using Android.Widget;
 using Android.Views;
-using HockeyApp;
 using Java.Lang;
 using SoundCheckMono.Common;
 using System;

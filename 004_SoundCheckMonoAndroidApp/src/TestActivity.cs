@@ -13,13 +13,11 @@ using Android.Views.Animations;
 using Android.Widget;
 using HearingTestLogic_MonoTouch;
 using TinyIoC;
-using UItil;
 using Xamarin.Essentials;
 using AndroidX.Core.Content;
 using Log = Android.Util.Log;
 using AndroidX.Core.App;
 using System.Threading;
-using static Android.Provider.UserDictionary;
 
 namespace SoundCheckMono.AndroidApp
 {
@@ -367,7 +365,7 @@ namespace SoundCheckMono.AndroidApp
 				CancelPromptYesHandler,
 				CancelPromptNoHandler,
 				null,
-				null,
+				Utils.GetStringResource(this, Resource.String.no),
 				false
 			);
 

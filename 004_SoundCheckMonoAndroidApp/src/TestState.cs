@@ -4,14 +4,10 @@ using Android.Views;
 using Android.Widget;
 using SoundCheckMono.AndroidApp.Views;
 using System.Reactive.Subjects;
-using SoundCheckMono.AndroidApp.viewmodels;
 using SoundCheckMono.Common;
-using RxBinding.Widget;
 using System.Reactive.Linq;
 using Android.Content;
 using Android.Runtime;
-using Android.Hardware;
-using SoundCheckMono.AndroidApp.threads;
 
 namespace SoundCheckMono.AndroidApp
 {

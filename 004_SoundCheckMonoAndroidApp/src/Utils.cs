@@ -187,12 +187,12 @@ namespace SoundCheckMono.AndroidApp
             trm.SetFrequencyDetails(Utils.GetStringResource(context, Resource.String.test_low), Utils.GetStringResource(context, Resource.String.test_low_explain),
                                     Utils.GetStringResource(context, Resource.String.test_middle), Utils.GetStringResource(context, Resource.String.test_middle_explain),
                                     Utils.GetStringResource(context, Resource.String.test_high),
-                                    toneTestResults.AverageHearingLevel(Side.Left, FrequencyBand.LowFrequency),
-                                    toneTestResults.AverageHearingLevel(Side.Right, FrequencyBand.LowFrequency),
-                                    toneTestResults.AverageHearingLevel(Side.Left, FrequencyBand.MidFrequency),
-                                    toneTestResults.AverageHearingLevel(Side.Right, FrequencyBand.MidFrequency),
-                                    toneTestResults.AverageHearingLevel(Side.Left, FrequencyBand.HighFrequency),
-                                    toneTestResults.AverageHearingLevel(Side.Right, FrequencyBand.HighFrequency),
+                                    toneTestResults.AverageHearingLevel(Side.Left, FrequencyBand.Low),
+                                    toneTestResults.AverageHearingLevel(Side.Right, FrequencyBand.Low),
+                                    toneTestResults.AverageHearingLevel(Side.Left, FrequencyBand.Medium),
+                                    toneTestResults.AverageHearingLevel(Side.Right, FrequencyBand.Medium),
+                                    toneTestResults.AverageHearingLevel(Side.Left, FrequencyBand.High),
+                                    toneTestResults.AverageHearingLevel(Side.Right, FrequencyBand.High),
                                     Utils.GetStringResource(context, Resource.String.test_high_explain)
                                    );
 

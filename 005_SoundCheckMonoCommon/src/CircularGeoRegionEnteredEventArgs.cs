@@ -5,12 +5,12 @@ namespace SoundCheckMono.Common
 	/// <summary>
 	/// Event args for when a circular geofence region is entered.
 	/// </summary>
-	public class CircularGeoRegionEnteredEventArgs : EventArgs
+	public partial class CircularGeoRegionEnteredEventArgs
 	{
 		/// <summary>
 		/// Carries the region that was entered when RegionEntered is raised.
 		/// </summary>
-		public CircularGeoRegionEnteredEventArgs (ICircularGeoRegion circularGeoRegion)
+		public CircularGeoRegionEnteredEventArgs (ICircularGeoRegion circularGeoRegion) : base(circularGeoRegion.ID.ToString())
 		{
 			CircularGeoRegion = circularGeoRegion;
 		}

@@ -5,12 +5,12 @@ namespace SoundCheckMono.Common
 	/// <summary>
 	/// Event args for when a circular geofence region is exited.
 	/// </summary>
-	public class CircularGeoRegionExitedEventArgs : EventArgs
+	public partial class CircularGeoRegionExitedEventArgs
 	{
 		/// <summary>
 		/// Carries the region that was exited when RegionExited is raised.
 		/// </summary>
-		public CircularGeoRegionExitedEventArgs (ICircularGeoRegion circularGeoRegion)
+		public CircularGeoRegionExitedEventArgs (ICircularGeoRegion circularGeoRegion) : base(circularGeoRegion.ID.ToString())
 		{
 			CircularGeoRegion = circularGeoRegion;
 		}

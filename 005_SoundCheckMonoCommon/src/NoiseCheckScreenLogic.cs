@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Zenrovio.SoundCheck.Translations;
 
 namespace SoundCheckMono.Common {
     /// <summary>
@@ -124,22 +123,22 @@ namespace SoundCheckMono.Common {
 			// warning.
 			switch(warning) {
 			case NoiseLevelWarning.RiskOfEventualDamage:
-				warningText = TranslatedText.EnvironmentalRisk_Eventually;
+				warningText = Strings.Warning80;
 				break;
 			case NoiseLevelWarning.RiskOfDamageIn4Hours:
-				warningText = TranslatedText.EnvironmentalRisk_4Hours;
+				warningText = Strings.Warning90;
 				break;
 			case NoiseLevelWarning.RiskOfDamageIn2Hours:
-				warningText = TranslatedText.EnvironmentalRisk_2Hours;
+				warningText = Strings.Warning100;
 				break;
 			case NoiseLevelWarning.RiskOfDamageIn30Minutes:
-				warningText = TranslatedText.EnvironmentalRisk_30Minutes;
+				warningText = Strings.Warning110;
 				break;
 			case NoiseLevelWarning.RiskOfDamageIn15Minutes:
-				warningText = TranslatedText.EnvironmentalRisk_15Minutes;
+				warningText = Strings.Warning120;
 				break;
 			case NoiseLevelWarning.RiskOfImmediateDamage:
-				warningText = TranslatedText.EnvironmentalRisk_Immediate;
+				warningText = Strings.Warning130;
 				break;
 			}
 

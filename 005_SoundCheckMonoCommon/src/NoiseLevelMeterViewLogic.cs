@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using SoundCheckMono.Common.Android;
-using SoundCheckMono.Translations;
 
 using System.Reactive.Subjects;
 using System.Reactive.Linq;

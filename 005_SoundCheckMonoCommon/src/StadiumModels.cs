@@ -36,11 +36,11 @@ namespace SoundCheckMono.Common {
 		public string RegionId { get; private set; }
 	}
 	
-	public class CircularGeoRegionEnteredEventArgs : CircularGeoRegionEventArgs {
+	public partial class CircularGeoRegionEnteredEventArgs : CircularGeoRegionEventArgs {
 		public CircularGeoRegionEnteredEventArgs(string region) : base(region) { }
 	}
 	
-	public class CircularGeoRegionExitedEventArgs : CircularGeoRegionEventArgs {
+	public partial class CircularGeoRegionExitedEventArgs : CircularGeoRegionEventArgs {
 		public CircularGeoRegionExitedEventArgs(string region) : base(region) { }		
 	}
 }

@@ -136,7 +136,7 @@ namespace Zenrovio.Location.Android
 			{
 				// Any fix outside every region counts as an exit, including when no regions are
 				// added, so no ID is passed.
-				RegionExited.SafeInvoke(this, new CircularGeoRegionExitedEventArgs(null));
+				RegionExited.SafeInvoke(this, new CircularGeoRegionExitedEventArgs((string)null));
 			}
 		}
 

@@ -13,8 +13,6 @@ using Android.Content;
 using Android.Graphics;
 using Android.Util;
 
-using RxBinding.Widget;
-using RxBinding.View;
 using Android.Graphics.Drawables;
 using SoundCheckMono.Common;
 
@@ -187,7 +185,7 @@ namespace SoundCheckMono.AndroidApp.Views
         }
 
         /// <summary>
-        /// Maps a category to a level, for example Moderate gives 85, which shows the 30 and 80
+        /// Maps a category to a level, for example Between80dBAnd90dB gives 85, which shows the 30 and 80
         /// flares but not 110; any unlisted category keeps the default 75.
         /// </summary>
         private void UpdateImageViews(NoiseLevelCategory category)
@@ -196,32 +194,32 @@ namespace SoundCheckMono.AndroidApp.Views
 
             switch (category)
             {
-                case NoiseLevelCategory.VeryQuiet:
-                case NoiseLevelCategory.Quiet:
+                case NoiseLevelCategory.Below70dB:
+                case NoiseLevelCategory.Between70dBAnd80dB:
                     level = 75;
                     break;
 
-                case NoiseLevelCategory.Moderate:
+                case NoiseLevelCategory.Between80dBAnd90dB:
                     level = 85;
                     break;
 
-                case NoiseLevelCategory.Intrusive:
+                case NoiseLevelCategory.Between90dBAnd100dB:
                     level = 95;
                     break;
 
-                case NoiseLevelCategory.Bothersome:
+                case NoiseLevelCategory.Between100dBAnd110dB:
                     level = 105;
                     break;
 
-                case NoiseLevelCategory.VeryDifficult:
+                case NoiseLevelCategory.Between110dBAnd120dB:
                     level = 115;
                     break;
 
-                case NoiseLevelCategory.Difficult:
+                case NoiseLevelCategory.Between120dBAnd130dB:
                     level = 125;
                     break;
 
-                case NoiseLevelCategory.Dangerous:
+                case NoiseLevelCategory.Above130dB:
                     level = 135;
                     break;
             }

@@ -1,4 +1,3 @@
-using Android.Telephony;
 using Android.Content;
 using Android.Widget;
 using Android.Media;
