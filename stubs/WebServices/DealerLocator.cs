@@ -5,35 +5,18 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 
 namespace StandIn.WebServices
 {
-    /// <summary>One entry of data/professionals.json: the reply's location fields except Distance.</summary>
-    public class Professional
-    {
-        public string StreetAddress { get; set; }
-        public string BusinessName { get; set; }
-        public string SecondBusinessName { get; set; }
-        public string CityStateZip { get; set; }
-        public double Latitude { get; set; }
-        public double Longitude { get; set; }
-        public bool Preferred { get; set; }
-        public string PhoneNumber { get; set; }
-        public string StreetAddress2 { get; set; }
-        public string StreetAddress3 { get; set; }
-        public string FaxNumber { get; set; }
-        public string Email { get; set; }
-        public string Website { get; set; }
-        public string Country { get; set; }
-    }
-
     /// <summary>Reply shape; property names are the app's DTO names (WebServiceSearchResults).</summary>
     public class LocatorReply
     {
         public int ResultCount { get; set; }
         public string Zipcode { get; set; }
         public LocatorUserLocation UserLocation { get; set; }
-        public LocatorLocation[] Locations { get; set; }
+        /// <summary>The professionals' entries of data/professionals.json, each with its Distance added.</summary>
+        public JsonObject[] Locations { get; set; }
         public object[] DefaultObjectList { get; set; }
     }
 
@@ -43,34 +26,14 @@ namespace StandIn.WebServices
         public double Longitude { get; set; }
     }
 
-    /// <summary>One entry of the reply's Locations, in WebServiceSearchResultsLocation's order.</summary>
-    public class LocatorLocation
-    {
-        public string StreetAddress { get; set; }
-        public string BusinessName { get; set; }
-        public string SecondBusinessName { get; set; }
-        public string CityStateZip { get; set; }
-        public double Latitude { get; set; }
-        public double Longitude { get; set; }
-        public int Distance { get; set; }
-        public bool Preferred { get; set; }
-        public string PhoneNumber { get; set; }
-        public string StreetAddress2 { get; set; }
-        public string StreetAddress3 { get; set; }
-        public string FaxNumber { get; set; }
-        public string Email { get; set; }
-        public string Website { get; set; }
-        public string Country { get; set; }
-    }
-
     public sealed class DealerLocator
     {
         private const double EarthRadiusMiles = 3958.8;
 
         private readonly Dictionary<string, (double Latitude, double Longitude)> _zips;
-        private readonly Professional[] _professionals;
+        private readonly JsonObject[] _professionals;
 
-        private DealerLocator(Dictionary<string, (double, double)> zips, Professional[] professionals)
+        private DealerLocator(Dictionary<string, (double, double)> zips, JsonObject[] professionals)
         {
             _zips = zips;
             _professionals = professionals;
@@ -100,10 +63,10 @@ namespace StandIn.WebServices
                 zips[parts[0].Trim()] = (lat, lon);
             }
 
-            Professional[] professionals;
+            JsonObject[] professionals;
             try
             {
-                professionals = JsonSerializer.Deserialize<Professional[]>(File.ReadAllText(proFile)) ?? new Professional[0];
+                professionals = JsonNode.Parse(File.ReadAllText(proFile)).AsArray().Select(p => p.AsObject()).ToArray();
             }
             catch (JsonException e)
             {
@@ -118,11 +81,11 @@ namespace StandIn.WebServices
         {
             if (zip == null || !_zips.TryGetValue(zip.Trim(), out var origin)) return null;
 
-            LocatorLocation[] found = _professionals
-                .Select(p => (Professional: p, Miles: HaversineMiles(origin.Latitude, origin.Longitude, p.Latitude, p.Longitude)))
+            JsonObject[] found = _professionals
+                .Select(p => (Professional: p, Miles: HaversineMiles(origin.Latitude, origin.Longitude, (double)p["Latitude"], (double)p["Longitude"])))
                 .Where(x => x.Miles <= miles)
                 .OrderBy(x => x.Miles)
-                .Select(x => ToLocation(x.Professional, (int)Math.Round(x.Miles)))
+                .Select(x => WithDistance(x.Professional, (int)Math.Round(x.Miles)))
                 .ToArray();
 
             return new LocatorReply
@@ -146,26 +109,11 @@ namespace StandIn.WebServices
             return 2 * EarthRadiusMiles * Math.Asin(Math.Min(1.0, Math.Sqrt(a)));
         }
 
-        private static LocatorLocation ToLocation(Professional p, int distance)
+        private static JsonObject WithDistance(JsonObject professional, int distance)
         {
-            return new LocatorLocation
-            {
-                StreetAddress = p.StreetAddress,
-                BusinessName = p.BusinessName,
-                SecondBusinessName = p.SecondBusinessName,
-                CityStateZip = p.CityStateZip,
-                Latitude = p.Latitude,
-                Longitude = p.Longitude,
-                Distance = distance,
-                Preferred = p.Preferred,
-                PhoneNumber = p.PhoneNumber,
-                StreetAddress2 = p.StreetAddress2,
-                StreetAddress3 = p.StreetAddress3,
-                FaxNumber = p.FaxNumber,
-                Email = p.Email,
-                Website = p.Website,
-                Country = p.Country,
-            };
+            var location = (JsonObject)professional.DeepClone();
+            location["Distance"] = distance;
+            return location;
         }
     }
 }

@@ -203,7 +203,7 @@ namespace StandIn.WebServices
             }
 
             Console.WriteLine("locator: zip " + zip + " within " + milesText + " miles: " + reply.ResultCount + " found"
-                + (reply.ResultCount > 0 ? " (" + string.Join(", ", reply.Locations.Select(l => l.BusinessName + " " + l.Distance + " mi")) + ")" : ""));
+                + (reply.ResultCount > 0 ? " (" + string.Join(", ", reply.Locations.Select(l => l["BusinessName"] + " " + l["Distance"] + " mi")) + ")" : ""));
             return WriteJsonAsync(ctx, 200, JsonSerializer.SerializeToUtf8Bytes(reply, JsonOptions));
         }
 

@@ -33,30 +33,6 @@ namespace AndroidX.Fragment.App
     public class Fragment : FragmentBase
     {
         public FragmentActivity Activity => (FragmentActivity)HostActivity;
-        public Context Context => HostActivity;
-        public Android.Content.Res.Resources Resources => Android.Content.Res.Resources.Instance;
-
-        public virtual void OnAttach(Context context) { }
-        public virtual void OnCreate(Bundle savedInstanceState) { }
-        public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
-        public virtual void OnViewCreated(View view, Bundle savedInstanceState) { }
-        public virtual void OnResume() { }
-        public virtual void OnPause() { }
-        public virtual void OnDestroy() { }
-        public virtual void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater) { }
-        public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
-        public void SetHasOptionsMenu(bool hasMenu) => HasMenu = hasMenu;
-        public void StartActivity(Intent intent) => HostActivity.StartActivity(intent);
-
-        internal override void DoAttach(Context context) => OnAttach(context);
-        internal override void DoCreate() => OnCreate(null);
-        internal override View DoCreateView(LayoutInflater inflater, ViewGroup container) => OnCreateView(inflater, container, null);
-        internal override void DoViewCreated(View view) => OnViewCreated(view, null);
-        internal override void DoResume() => OnResume();
-        internal override void DoPause() => OnPause();
-        internal override void DoDestroy() => OnDestroy();
-        internal override void DoCreateOptionsMenu(IMenu menu, MenuInflater inflater) => OnCreateOptionsMenu(menu, inflater);
-        internal override bool DoOptionsItemSelected(IMenuItem item) => OnOptionsItemSelected(item);
     }
 
     public class FragmentManager : Java.Lang.Object

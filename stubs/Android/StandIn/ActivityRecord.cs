@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Android.App;
 using Android.Content;
+using Android.OS;
 using Android.Views;
 
 namespace StandIn
@@ -62,7 +63,7 @@ namespace StandIn
             if (Activity.OnCreateOptionsMenu(menu))
             {
                 foreach (var fragment in Fragments.Where(f => f.HasMenu))
-                    fragment.DoCreateOptionsMenu(menu, inflater);
+                    fragment.OnCreateOptionsMenu(menu, inflater);
                 foreach (var provider in MenuProviders.ToList())
                     provider.OnCreateMenu(menu, inflater);
                 Activity.OnPrepareOptionsMenu(menu);
@@ -78,7 +79,7 @@ namespace StandIn
             if (Activity.OnOptionsItemSelected(item))
                 return;
             foreach (var fragment in Fragments.Where(f => f.HasMenu))
-                if (fragment.DoOptionsItemSelected(item))
+                if (fragment.OnOptionsItemSelected(item))
                     return;
             foreach (var provider in MenuProviders.ToList())
                 if (provider.OnMenuItemSelected(item))
@@ -86,7 +87,7 @@ namespace StandIn
         }
     }
 
-    /// <summary>What android.app and AndroidX fragments share: the host's view of a fragment.</summary>
+    /// <summary>What android.app and AndroidX fragments share: their lifecycle, run by the host.</summary>
     public abstract class FragmentBase : Java.Lang.Object
     {
         internal Activity HostActivity;
@@ -95,15 +96,20 @@ namespace StandIn
         internal bool Created, Resumed, HasMenu;
         internal View RootView;
 
-        internal abstract void DoAttach(Context context);
-        internal abstract void DoCreate();
-        internal abstract View DoCreateView(LayoutInflater inflater, ViewGroup container);
-        internal abstract void DoViewCreated(View view);
-        internal abstract void DoResume();
-        internal abstract void DoPause();
-        internal abstract void DoDestroy();
-        internal abstract void DoCreateOptionsMenu(IMenu menu, MenuInflater inflater);
-        internal abstract bool DoOptionsItemSelected(IMenuItem item);
+        public Context Context => HostActivity;
+        public Android.Content.Res.Resources Resources => Android.Content.Res.Resources.Instance;
+
+        public virtual void OnAttach(Context context) { }
+        public virtual void OnCreate(Bundle savedInstanceState) { }
+        public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
+        public virtual void OnViewCreated(View view, Bundle savedInstanceState) { }
+        public virtual void OnResume() { }
+        public virtual void OnPause() { }
+        public virtual void OnDestroy() { }
+        public virtual void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater) { }
+        public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
+        public void SetHasOptionsMenu(bool hasMenu) => HasMenu = hasMenu;
+        public void StartActivity(Intent intent) => HostActivity.StartActivity(intent);
     }
 
     /// <summary>One activity's fragments of one kind, with their back stack.</summary>
@@ -175,16 +181,16 @@ namespace StandIn
             if (!fragment.Created)
             {
                 fragment.Created = true;
-                fragment.DoAttach(activity);
-                fragment.DoCreate();
+                fragment.OnAttach(activity);
+                fragment.OnCreate(null);
             }
             var parent = activity.FindViewById(container) as ViewGroup;
-            var view = fragment.DoCreateView(activity.LayoutInflater, parent);
+            var view = fragment.OnCreateView(activity.LayoutInflater, parent, null);
             fragment.RootView = view;
             if (view != null)
             {
                 parent?.AddView(view);
-                fragment.DoViewCreated(view);
+                fragment.OnViewCreated(view, null);
             }
             if (_record.Resumed)
                 Resume(fragment);
@@ -206,7 +212,7 @@ namespace StandIn
             if (fragment.Resumed)
                 return;
             fragment.Resumed = true;
-            fragment.DoResume();
+            fragment.OnResume();
         }
 
         static void Pause(FragmentBase fragment)
@@ -214,13 +220,13 @@ namespace StandIn
             if (!fragment.Resumed)
                 return;
             fragment.Resumed = false;
-            fragment.DoPause();
+            fragment.OnPause();
         }
 
         static void Destroy(FragmentBase fragment)
         {
             fragment.Created = false;
-            fragment.DoDestroy();
+            fragment.OnDestroy();
         }
 
         /// <summary>Undoes the last back stack entry, or all of them; false when there is none.</summary>
