@@ -183,8 +183,6 @@ namespace Android.OS
         readonly Dictionary<string, object> _values = new Dictionary<string, object>();
 
         public void PutString(string key, string value) => _values[key] = value;
-        public void PutInt(string key, int value) => _values[key] = value;
-        public void PutBoolean(string key, bool value) => _values[key] = value;
         internal void Put(string key, object value) => _values[key] = value;
         internal bool Remove(string key) => _values.Remove(key);
         internal object Get(string key) => _values.TryGetValue(key, out var value) ? value : null;
@@ -233,8 +231,6 @@ namespace Android.OS
 
     public class ParcelFileDescriptor : Java.Lang.Object
     {
-        ParcelFileDescriptor(Java.IO.File file) { File = file; }
-        public Java.IO.File File { get; }
-        public static ParcelFileDescriptor Open(Java.IO.File file, ParcelFileMode mode) => new ParcelFileDescriptor(file);
+        public static ParcelFileDescriptor Open(Java.IO.File file, ParcelFileMode mode) => new ParcelFileDescriptor();
     }
 }

@@ -35,9 +35,7 @@ namespace Android.Views
 
     public class KeyEvent : Java.Lang.Object
     {
-        public KeyEvent(KeyEventActions action, Keycode code) { Action = action; KeyCode = code; }
-        public KeyEventActions Action { get; }
-        public Keycode KeyCode { get; }
+        public KeyEvent(KeyEventActions action, Keycode code) { }
     }
 
     public class MotionEvent : Java.Lang.Object { }

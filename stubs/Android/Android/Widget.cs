@@ -65,8 +65,7 @@ namespace Android.Widget
     {
         public enum BufferType
         {
-            Normal,
-            Spannable
+            Spannable = 1
         }
 
         public TextView(Context context) : base(context) { }
@@ -187,18 +186,8 @@ namespace Android.Widget
 
         public class ItemClickEventArgs : EventArgs
         {
-            public ItemClickEventArgs(AdapterView parent, View view, int position, long id)
-            {
-                Parent = parent;
-                View = view;
-                Position = position;
-                Id = id;
-            }
-
-            public AdapterView Parent { get; }
-            public View View { get; }
+            public ItemClickEventArgs(int position) { Position = position; }
             public int Position { get; }
-            public long Id { get; }
         }
     }
 
@@ -235,8 +224,7 @@ namespace Android.Widget
         }
 
         /// <summary>A tap on a row.</summary>
-        internal void ClickItem(int position) =>
-            ItemClick?.Invoke(this, new ItemClickEventArgs(this, GetChildAt(position), position, _adapter.GetItemId(position)));
+        internal void ClickItem(int position) => ItemClick?.Invoke(this, new ItemClickEventArgs(position));
     }
 
     public enum ToastLength

@@ -168,7 +168,11 @@ namespace StandIn
             }
             var view = Find(idName).FirstOrDefault();
             if (view is ListView list)
+            {
+                if (n < 0 || n >= list.ChildCount)
+                    throw new ArgumentException(idName + " has no row " + n);
                 list.ClickItem(n);
+            }
             else if (!FindOne<View>(idName, n).PerformClick())
                 throw new InvalidOperationException(idName + " did not take the tap (disabled or no handler)");
         });
