@@ -22,7 +22,7 @@ namespace HearingTestLogic_MonoTouch
                 // One miss out of ten gives exactly 0.10, which is not over the limit, so it takes
                 // two misses to set the warning.
                 var percentage = (float)Indications.Count() / results.Count();
-                IsWarning = percentage > 0.10;
+                IsWarning = percentage > 0.10f;
             }
             else
                 Results = new List<SpeechTestResult>();

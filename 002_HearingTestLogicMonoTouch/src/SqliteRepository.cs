@@ -270,7 +270,8 @@ namespace HearingTestLogic_MonoTouch
 				toneTestResults.Where(score => score.Pan == (int)Side.Left).ToList().ForEach(score => leftDictionary[score.Hertz] = score.dBLevel);
 				toneTestResults.Where(score => score.Pan == (int)Side.Right).ToList().ForEach(score => rightDictionary[score.Hertz] = score.dBLevel);
 				
-				testResults.ToneTestResults = new ToneTestResults(leftDictionary, rightDictionary);
+				// The rows hold hearing levels already, so they are not converted again.
+				testResults.ToneTestResults = new ToneTestResults(new Dictionary<Side, IReadOnlyDictionary<int, float>> { [Side.Left] = leftDictionary, [Side.Right] = rightDictionary });
             }
 
             var questionnaireResults = Table<QuestionnaireResult>().Where(result => result.TestId == test.Id);

@@ -25,6 +25,14 @@ namespace HearingTestLogic_MonoTouch
             };
         }
 
+        /// <summary>
+        /// Takes levels that are hearing levels already, as the repository stores them.
+        /// </summary>
+        internal ToneTestResults(IReadOnlyDictionary<Side, IReadOnlyDictionary<int, float>> hearingLevels)
+        {
+            HearingLevels = hearingLevels;
+        }
+
         public IReadOnlyDictionary<Side, IReadOnlyDictionary<int, float>> HearingLevels { get; }
 
         public Boolean HasHearingLoss()

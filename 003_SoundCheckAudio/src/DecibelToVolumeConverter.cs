@@ -30,12 +30,14 @@ namespace SoundCheckAudio
 		//Uses linear interpolation to calculate the volume level for a decibel value
 		public static float ConvertDecibelsToVolumeLevel(float decibels)
 		{
-			// Sorting by distance picks the two closest table points, so values outside 12..94 are
-			// extrapolated from the nearest pair, e.g. 100 dB uses 94 and 92.
+			// Sorting by distance picks the closest table point and the closest one on the value's
+			// other side, so values inside 12..94 are interpolated between the points around them;
+			// values outside have no point on the other side and are extrapolated from the nearest
+			// pair, e.g. 100 dB uses 94 and 92.
 			IList<float> orderedKeys = decibelVolumeDictionary.Keys.OrderBy(x => Math.Abs(decibels - x)).ToList();
 
 			float key1 = orderedKeys[0];
-			float key2 = orderedKeys[1];
+			float key2 = orderedKeys.Skip(1).FirstOrDefault(key => (key - decibels) * (key1 - decibels) < 0, orderedKeys[1]);
 
 			float value1 = decibelVolumeDictionary[key1];
 			float value2 = decibelVolumeDictionary[key2];
