@@ -43,6 +43,7 @@ namespace SoundCheckMono.AndroidApp
         {           
             if (container == null) return null;
             _Rootview = inflater.Inflate(Resource.Layout.NoiseCheckStadiumView, container, false);
+            _warningTextView = null;
 			_Rootview.SetBackgroundColor (Android.Graphics.Color.White);
             InitView();
             return _Rootview;
@@ -142,7 +143,7 @@ namespace SoundCheckMono.AndroidApp
 
         public void DisplayNoiseLevelWarning(string warning)
         {
-            // Looked up lazily on first use, then cached.
+            // Looked up lazily on first use after each OnCreateView, then cached.
             if (_warningTextView == null)
             {
                 _warningTextView = _Rootview.FindViewById<TextView>(Resource.Id.warningTextView);

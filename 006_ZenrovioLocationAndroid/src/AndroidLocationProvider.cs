@@ -96,10 +96,9 @@ namespace Zenrovio.Location.Android
 				return;
 			}
 
-			_listening = true;
-
 			if (_locationClient != null && _locationClient.IsConnected)
 			{
+				_listening = true;
 				_locationRequest = new LocationRequest();
 				_locationRequest.SetPriority(LocationRequest.PriorityHighAccuracy);
 
@@ -481,6 +480,8 @@ namespace Zenrovio.Location.Android
 
 		public void OnResult(Java.Lang.Object result)
 		{
+			// The result of AddGeofences, which sent the whole queue.
+			OnAddGeofencesResult(((Statuses)result).StatusCode, _pendingGeofenceToAdd.ConvertAll(g => g.RequestId).ToArray());
 		}
 	}
 }

@@ -42,6 +42,8 @@ namespace FMOD
             public double MicCursor;
             /// <summary>Frames recorded so far; the next goes to Written % Frames.</summary>
             public long Written;
+            /// <summary>The microphone input being recorded (Microphone.Loads).</summary>
+            public int Input;
         }
 
         internal System()
@@ -208,7 +210,7 @@ namespace FMOD
             if (!sound.User)
                 return RESULT.ERR_INVALID_PARAM;
             lock (Gate)
-                _recording = new Recording { Sound = sound, Loop = loop, MicCursor = Microphone.Position };
+                _recording = new Recording { Sound = sound, Loop = loop, MicCursor = Microphone.Position, Input = Microphone.Loads };
             return RESULT.OK;
         }
 
@@ -256,8 +258,11 @@ namespace FMOD
             double step = Microphone.SampleRate / (double)target.Rate;
             long heard = Microphone.Position;
             // The microphone starts over from 0 when it is given another file.
-            if (heard < rec.MicCursor - step)
-                rec.MicCursor = heard;
+            if (rec.Input != Microphone.Loads)
+            {
+                rec.Input = Microphone.Loads;
+                rec.MicCursor = 0;
+            }
             long due = (long)Math.Ceiling((heard - rec.MicCursor) / step);
             if (due > 0)
             {

@@ -47,9 +47,6 @@ namespace SoundCheckAudio.AudioMetering
 
 			Timer = new System.Timers.Timer(milisecondRate);
 			Timer.Enabled = false;
-			// StartMetering adds the handler again, so after a start the callback runs twice per
-			// tick.
-			Timer.Elapsed += HandleElapsed;
 			this.Metering = false;
 		}	
 		

@@ -109,6 +109,7 @@ namespace SoundCheckMono.AndroidApp.Activities
                 return;
             
             RunOnUiThread (() => {
+                _locationDetector.StopMonitoring ();
                 ChangeTo_NoiseCheck();
             });
         }

@@ -17,13 +17,18 @@ namespace Android.Media
     public class MediaRecorder : Java.Lang.Object
     {
         long _lastRead = -1;
+        int _input;
 
         public void SetAudioSource(AudioSource source) { }
         public void SetOutputFormat(OutputFormat format) { }
         public void SetAudioEncoder(AudioEncoder encoder) { }
         public void SetOutputFile(string path) { }
         public void Prepare() { }
-        public void Start() => _lastRead = Microphone.Position;
+        public void Start()
+        {
+            _lastRead = Microphone.Position;
+            _input = Microphone.Loads;
+        }
         public void Stop() => _lastRead = -1;
         public void Release() => _lastRead = -1;
 
@@ -34,6 +39,11 @@ namespace Android.Media
             {
                 if (_lastRead < 0)
                     return 0;
+                if (_input != Microphone.Loads)
+                {
+                    _input = Microphone.Loads;
+                    _lastRead = 0;
+                }
                 var now = Microphone.Position;
                 var max = Microphone.MaxAbs(_lastRead, now);
                 _lastRead = now;

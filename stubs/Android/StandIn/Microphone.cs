@@ -14,6 +14,9 @@ namespace StandIn
 
         public static int SampleRate { get; private set; } = 44100;
 
+        /// <summary>Counts the inputs loaded: positions count from 0 again after each.</summary>
+        public static int Loads { get; private set; }
+
         static Microphone()
         {
             Load(Device.Settings.Mic);
@@ -30,6 +33,7 @@ namespace StandIn
                 _samples = samples;
                 SampleRate = rate;
                 _start = _clock.ElapsedTicks;
+                Loads++;
             }
         }
 
