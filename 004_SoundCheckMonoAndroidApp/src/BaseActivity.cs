@@ -143,7 +143,7 @@ namespace SoundCheckMono.AndroidApp
         private void showPermissionDialog()
         {
             isPermissionDialogShown = true;
-             Utils.GetGlobalApplication(Android.App.Application.Context).AppLayer.ShowPromptWithTwoButtons(Resources.GetString(Resource.String.ActivateNoiseCheckTitle),
+             new ApplicationLayer<BaseActivity>(this).ShowPromptWithTwoButtons(Resources.GetString(Resource.String.ActivateNoiseCheckTitle),
                                 Resources.GetString(Resource.String.ActivateNoiseCheckMsg), () =>
                                 {
                                     PromptYesButtonHandler(); 

@@ -1,0 +1,87 @@
+using System;
+using SoundCheckMono.AndroidApp;
+using StandIn;
+using Xunit;
+
+namespace SoundCheck.Tests.App
+{
+    [Collection("device")]
+    public class StartTests
+    {
+        [Fact]
+        public void StartShowsTheStartPageAndAsksNothingWhenPermissionIsGranted()
+        {
+            AppRun.Start();
+            var screen = AppRun.WaitForScreen("HearingCheckButton");
+            Assert.StartsWith("== SoundCheckMono.AndroidApp.MainActivity", screen);
+            Assert.Contains("Button HearingCheckButton \"Hearing Check\"", screen);
+            Assert.Contains("Button NoiseCheckButton \"Noise Check\"", screen);
+            Assert.Contains("ImageButton btnInfo", screen);
+            Assert.DoesNotContain("dialog:", screen);
+            Assert.IsType<MainActivity>(Assert.Single(Host.Activities).Activity);
+            Assert.NotNull(Device.Main.Run(() => ((GlobalApplication)Host.Application).VolumeMeterRecorderInstance));
+            Assert.DoesNotContain(Device.Reports, r => r.StartsWith("permission:"));
+            AppRun.AssertNoCrash();
+        }
+
+        [Fact]
+        public void RefusedPermissionShowsThePromptWhoseButtonOpensAppSettings()
+        {
+            AppRun.Start(s => s.PermissionGranted = false);
+            var screen = AppRun.WaitForScreen("dialog: \"Microphone access needed\"");
+            Assert.Contains("[OK]", screen);
+            Assert.Contains("permission: android.permission.RECORD_AUDIO refused", Device.Reports);
+            Ui.Dialog("OK");
+            Assert.Contains(Device.Reports, r => r.StartsWith("intent: opened outside the app:")
+                && r.Contains("APPLICATION_DETAILS_SETTINGS") && r.Contains("package:soundcheckmono.androidapp"));
+            AppRun.AssertNoCrash();
+        }
+
+        [Fact]
+        public void DrawerItemOpensTheWebPageAndBackOrUpReturns()
+        {
+            AppRun.Start();
+            foreach (var leave in new Action[] { () => Ui.Key("back"), () => Ui.Menu("home") })
+            {
+                Ui.Tap("nav_help");
+                var page = AppRun.WaitForScreen("WebviewActivity");
+                Assert.Contains("WebView webView url https://www.zenrovio.com", page);
+                Assert.DoesNotContain("webview_", page);
+                leave();
+                AppRun.WaitForScreen("HearingCheckButton");
+                Assert.IsType<MainActivity>(Assert.Single(Host.Activities).Activity);
+            }
+            AppRun.AssertNoCrash();
+        }
+
+        [Fact]
+        public void InfoButtonShowsTheAppInformationAndBackReturns()
+        {
+            AppRun.Start();
+            var text = Device.Main.Run(() => Host.Application.GetString(SoundCheckMono.AndroidApp.Resource.String.app_info_text));
+            Ui.Tap("btnInfo");
+            var info = Ui.Screen();
+            Assert.Contains("TextView app_info_text \"" + text + "\"", info);
+            Assert.DoesNotContain("HearingCheckButton", info);
+            Ui.Key("back");
+            Assert.Contains("Button NoiseCheckButton", Ui.Screen());
+            AppRun.AssertNoCrash();
+        }
+
+        [Fact]
+        public void PermissionPromptShowsOnTheStartPageAgainAfterANoiseCheck()
+        {
+            AppRun.Start(s => s.PermissionGranted = false);
+            AppRun.WaitForScreen("Microphone access needed");
+            Ui.Dialog("OK");
+            Ui.Tap("NoiseCheckButton");
+            AppRun.WaitForScreen("noisecheck_imageview");
+            AppRun.WaitForScreen("Microphone access needed");
+            Ui.Dialog("OK");
+            Ui.Key("back");
+            AppRun.WaitForScreen("HearingCheckButton");
+            AppRun.WaitForScreen("dialog: \"Microphone access needed\"", 3);
+            AppRun.AssertNoCrash();
+        }
+    }
+}
