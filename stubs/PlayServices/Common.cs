@@ -56,9 +56,7 @@ namespace Android.Gms.Common.Apis
     /// <summary>An API a client can be built with (LocationServices.API, ActivityRecognition.API).</summary>
     public sealed class Api : Java.Lang.Object
     {
-        readonly string _name;
-        internal Api(string name) { _name = name; }
-        public override string ToString() => _name;
+        internal Api() { }
     }
 
     public interface IResultCallback
@@ -72,7 +70,6 @@ namespace Android.Gms.Common.Apis
         internal Statuses(int statusCode) { StatusCode = statusCode; }
 
         public int StatusCode { get; }
-        public bool IsSuccess => StatusCode == 0;
     }
 
     /// <summary>A call's result; the stand-in's calls complete at once, with success.</summary>

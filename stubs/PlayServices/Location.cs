@@ -12,14 +12,14 @@ namespace Android.Gms.Location
 {
     public static class LocationServices
     {
-        public static readonly Api API = new Api("LocationServices.API");
+        public static readonly Api API = new Api();
         public static IFusedLocationProviderApi FusedLocationApi { get; } = new PlayServicesProcess.Fused();
         public static IGeofencingApi GeofencingApi { get; } = new PlayServicesProcess.Geofencing();
     }
 
     public static class ActivityRecognition
     {
-        public static readonly Api API = new Api("ActivityRecognition.API");
+        public static readonly Api API = new Api();
         public static IActivityRecognitionApi ActivityRecognitionApi { get; } = new PlayServicesProcess.Activities();
     }
 
@@ -177,9 +177,6 @@ namespace Android.Gms.Location
         public const int OnFoot = 2;
         public const int Still = 3;
         public const int Unknown = 4;
-        public const int Tilting = 5;
-        public const int Walking = 7;
-        public const int Running = 8;
 
         internal DetectedActivity(int type, int confidence)
         {

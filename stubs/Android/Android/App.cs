@@ -63,7 +63,6 @@ namespace Android.App
         public ActionBar ActionBar { get; }
         public MenuInflater MenuInflater => new MenuInflater(this);
         public LayoutInflater LayoutInflater => new LayoutInflater(this);
-        public bool IsFinishing => Record.Finishing;
 
         public string Title
         {
@@ -237,10 +236,9 @@ namespace Android.App
             new List<(string, int, EventHandler<DialogClickEventArgs>)>();
 
         public bool IsShowing { get; private set; }
-        public bool Cancelable { get; private set; } = true;
 
         public void SetTitle(string title) => Title = title;
-        public void SetCancelable(bool flag) => Cancelable = flag;
+        public void SetCancelable(bool flag) { }
         public void AddContentView(View view, ViewGroup.LayoutParams layoutParams) => View = view;
 
         public void Show()

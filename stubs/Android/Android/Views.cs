@@ -63,8 +63,6 @@ namespace Android.Views
         public ViewStates Visibility { get; set; }
         public bool Enabled { get; set; } = true;
         public float Alpha { get; set; } = 1;
-        public float TranslationX { get; set; }
-        public Java.Lang.Object Tag { get; set; }
         public ViewGroup.LayoutParams LayoutParameters { get; set; }
         public ViewGroup Parent { get; internal set; }
         public Drawable Background { get; private set; }
