@@ -19,7 +19,7 @@ namespace StandIn.DeviceProgram
   dialog BUTTON-TEXT    press a button of the open dialog
   notification N        open notification N
   alarms                fire the pending alarms
-  set mic|location|gps|model|manufacturer|permission|activity|playservices VALUE
+  set mic|location|gps|model|manufacturer|permission|activity|playservices|volume VALUE
   wait SECONDS          let time pass
   screen                print the screen again
   quit";

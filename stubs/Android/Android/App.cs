@@ -161,7 +161,7 @@ namespace Android.App
         public void SetIcon(int resId) { }
         public void SetCustomView(View view, LayoutParams layoutParams) => _record.CustomView = view;
 
-        public new class LayoutParams : ViewGroup.LayoutParams
+        public class LayoutParams : ViewGroup.LayoutParams
         {
             public LayoutParams(int width, int height) : base(width, height) { }
         }
