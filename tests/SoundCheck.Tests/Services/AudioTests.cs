@@ -76,6 +76,8 @@ namespace SoundCheck.Tests.Services
 
             meter.StopMetering();
             Assert.False(meter.IsMetering());
+            // A tick already handed to the thread pool when the timer stopped may still land.
+            Thread.Sleep(150);
             var stoppedAt = Volatile.Read(ref ticks);
             Thread.Sleep(300);
             Assert.Equal(stoppedAt, Volatile.Read(ref ticks));
