@@ -144,6 +144,8 @@ namespace SoundCheck.Tests.Results
             Ui.Tap("resultstable_listview", 0);
             Ui.Key("back");
             AssertAskedForAName(true);
+            // As a user would, name it once the list behind the prompt has loaded again.
+            WaitForRows(1);
             Ui.Type("dialog", "Stadium day");
             Ui.Dialog("OK");
             AppRun.WaitFor(() => Rows(Resource.Id.test_name).SequenceEqual(new[] { "Stadium day" }), "the new name in the list");
