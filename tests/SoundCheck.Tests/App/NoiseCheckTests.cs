@@ -126,8 +126,9 @@ namespace SoundCheck.Tests.App
             foreach (var band in bands)
             {
                 Device.Set("mic", Mic(band.amplitude));
-                var screen = AppRun.WaitForScreen("warningTextView \"" + band.warning + "\"", 3);
-                Assert.Contains("tvCurrentLevel \"" + band.level + "\"", screen);
+                // The first reading after the switch may cover only a few samples, so a little less.
+                AppRun.WaitForScreen("warningTextView \"" + band.warning + "\"", 3);
+                Assert.Contains("warningTextView \"" + band.warning + "\"", AppRun.WaitForScreen("tvCurrentLevel \"" + band.level + "\"", 3));
             }
             Assert.Contains("TextView topText \">110dB\"", AppRun.WaitForScreen("ImageView ivHigh"));
 
