@@ -72,13 +72,10 @@ namespace StandIn.WebServices
             }
         }
 
-        /// <summary>Builds and starts the server (not blocking); the caller stops it with StopAsync/DisposeAsync.</summary>
-        public static WebApplication Start(string url, string dataFolder = null)
-        {
-            return Start(url, dataFolder, null);
-        }
-
-        /// <summary>As Start(url, dataFolder), with the file served at /events (default DATA/events.json).</summary>
+        /// <summary>
+        /// Builds and starts the server (not blocking), serving eventsFile at /events (default
+        /// DATA/events.json); the caller stops it with StopAsync/DisposeAsync.
+        /// </summary>
         public static WebApplication Start(string url, string dataFolder, string eventsFile)
         {
             WebApplication app = Build(url, dataFolder, eventsFile);
