@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 
@@ -47,6 +48,7 @@ namespace Zenrovio.SoundCheck.Common
                 string requestValues = string.Format(
                     CultureInfo.InvariantCulture,
                     "email={0}&first_name={1}&phone_number={2}&zip_code={3}&cd_visitorkey={4}&utm_campaign={5}&utm_source={6}&utm_medium={7}&appointment_disposition={8}&campaign_activity={9}&campaign_response_type={10}&owner={11}&source_campaign={12}",
+                    new[] {
                     email,
                     name,
                     phone,
@@ -59,17 +61,16 @@ namespace Zenrovio.SoundCheck.Common
                     "Zenrovio_BetterHearingGuide2016_PDF_Download",
                     "Brochure Webform",
                     "Svc DynLead",
-                    "Zenrovio Brochure");
-
-                // The whole string is escaped at once, so the & and = separators pass through
-                // unchanged.
-                string encoded = Uri.EscapeUriString(requestValues);
+                    "Zenrovio Brochure"
+                    // Each value is escaped on its own, so the & and = separators pass through
+                    // unchanged.
+                    }.Select(value => Uri.EscapeDataString(value ?? string.Empty)).ToArray());
 
                 // The writer must be disposed before GetResponseAsync so the request body is
                 // flushed and closed.
                 using (var streamWriter = new StreamWriter(await request.GetRequestStreamAsync()))
                 {
-                    streamWriter.Write(encoded);
+                    streamWriter.Write(requestValues);
                 }
 
                 await request.GetResponseAsync();

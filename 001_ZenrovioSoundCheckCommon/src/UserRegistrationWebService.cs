@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Net;
 
@@ -35,6 +36,7 @@ namespace Zenrovio.SoundCheck.Common
                 string requestValues = string.Format(
                     CultureInfo.InvariantCulture,
                     "email={0}&first_name={1}&phone_number={2}&zip_code={3}&cd_visitorkey={4}&utm_campaign={5}&utm_source={6}&utm_medium={7}&appointment_disposition={8}&campaign_activity={9}&campaign_response_type={10}&owner={11}&source_campaign={12}",
+                    new[] {
                     info.EmailAddress, 
                     info.FirstName, 
                     info.PhoneNumber, 
@@ -48,16 +50,15 @@ namespace Zenrovio.SoundCheck.Common
                     "Brochure Webform", 
                     "Svc DynLead", 
                     "Zenrovio Brochure"
+                    // Each value is escaped on its own, so the & and = separators stay literal.
+                    }.Select(value => Uri.EscapeDataString(value ?? string.Empty)).ToArray()
                 );
-
-                // Escapes the whole string in one pass, so the & and = separators stay literal.
-                string encoded = Uri.EscapeUriString(requestValues);
 
                 // The body has to be written and the stream closed before the response is
                 // requested.
                 using (var streamWriter = new StreamWriter(await request.GetRequestStreamAsync())) 
                 {
-                    streamWriter.Write(encoded);
+                    streamWriter.Write(requestValues);
                 }
 
                 await request.GetResponseAsync();

@@ -249,6 +249,7 @@ namespace HearingTestLogic_MonoTouch
 			} else {
 				// The frequency was completed by a tap, so the tone for the new frequency plays
 				// after the random gap.
+				resetResponse ();
 				tonePlayTimer.Interval = randomSecs * 1000;
 				tonePlayTimer.Enabled = true;
 			}
@@ -398,8 +399,6 @@ namespace HearingTestLogic_MonoTouch
 			if (status != TestStatus.InProgress) { return; }
 			toneReplayTimer.Enabled = false;
 
-			updateToneLabels (dBLevel, currentToneFrequency ());
-
 			playToneWithDefaultSettings ();
 		}
 
@@ -410,6 +409,7 @@ namespace HearingTestLogic_MonoTouch
 		void playToneWithDefaultSettings ()
 		{
 			int hz = currentToneFrequency();
+			updateToneLabels (dBLevel, hz);
 			// Converts the test level into the value the player expects for this frequency on the
 			// chosen headset table.
 			float dbhl = dBTable.interpolateValue (dBLevel, hz);
@@ -435,6 +435,7 @@ namespace HearingTestLogic_MonoTouch
 			// A second tap at the same level sets that level as the threshold for this frequency.
 			if (currentRepetition + 1 == 2) {
 				moveToNextFrequency ();
+				toneTestStatus = ToneTestStatus.Complete;
 			} else {
 				tracker [dBLevel] = currentRepetition + 1;
 				toneTestStatus = ToneTestStatus.NotComplete;

@@ -25,10 +25,6 @@ namespace SoundCheckMono.AndroidApp
 			ShowStartPage();
 		}
         
-        /// <summary>
-        /// The start page is also put on the back stack, so pressing back from it pops to an empty
-        /// container instead of leaving.
-        /// </summary>
         private void ShowStartPage()
         {
             var startFrag = new StartPageFragment();
@@ -48,7 +44,6 @@ namespace SoundCheckMono.AndroidApp
 
             var transaction = FragmentManager.BeginTransaction();
             transaction.Replace(Resource.Id.fragment_container, startFrag, STARTPAGE_TAG);
-            transaction.AddToBackStack(STARTPAGE_TAG);
             transaction.Commit();
         }
 

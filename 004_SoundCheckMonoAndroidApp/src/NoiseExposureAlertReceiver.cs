@@ -77,10 +77,9 @@ namespace SoundCheckMono.AndroidApp
             
             using (Java.Util.Calendar c = Java.Util.Calendar.GetInstance(Java.Util.TimeZone.Default))
             {
-                c.Set(Java.Util.CalendarField.Millisecond, 0);
                 // The int cast overflows for gaps beyond about 24.8 days; a one-day gap is about
-                // 86,400,000 ms and fits.
-                c.Add(Java.Util.CalendarField.Millisecond, (int)timeDiff.TotalMilliseconds);
+                // 86,400,000 ms and fits. Rounded up, since the Calendar was made after current.
+                c.Add(Java.Util.CalendarField.Millisecond, (int)Math.Ceiling(timeDiff.TotalMilliseconds));
                 return c.TimeInMillis;
             }
         }

@@ -430,7 +430,9 @@ namespace Zenrovio.Location.Android
 		{
 			lock (_removeLock)
 			{
-				LocationServices.GeofencingApi.RemoveGeofences(_locationClient, _pendingGeofenceToRemove);
+				var ids = _pendingGeofenceToRemove.ToArray();
+				LocationServices.GeofencingApi.RemoveGeofences(_locationClient, ids)
+					.SetResultCallback(new StatusCallback(status => OnRemoveGeofencesByRequestIdsResult(status, ids)));
 			}
 		}
 
@@ -438,7 +440,9 @@ namespace Zenrovio.Location.Android
 		{
 			if (_locationClient.IsConnected)
 			{
-				LocationServices.GeofencingApi.RemoveGeofences(_locationClient, AndroidGeofenceHelpers.GetGeofencePendingIntent());
+				var intent = AndroidGeofenceHelpers.GetGeofencePendingIntent();
+				LocationServices.GeofencingApi.RemoveGeofences(_locationClient, intent)
+					.SetResultCallback(new StatusCallback(status => OnRemoveGeofencesByPendingIntentResult(status, intent)));
 				return;
 			}
 
@@ -482,6 +486,22 @@ namespace Zenrovio.Location.Android
 		{
 			// The result of AddGeofences, which sent the whole queue.
 			OnAddGeofencesResult(((Statuses)result).StatusCode, _pendingGeofenceToAdd.ConvertAll(g => g.RequestId).ToArray());
+		}
+
+		/// <summary>Hands a remove request's status to its own handler.</summary>
+		class StatusCallback : Java.Lang.Object, IResultCallback
+		{
+			readonly Action<int> _handler;
+
+			public StatusCallback(Action<int> handler)
+			{
+				_handler = handler;
+			}
+
+			public void OnResult(Java.Lang.Object result)
+			{
+				_handler(((Statuses)result).StatusCode);
+			}
 		}
 	}
 }

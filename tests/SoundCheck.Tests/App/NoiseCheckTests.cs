@@ -56,7 +56,7 @@ namespace SoundCheck.Tests.App
             Assert.Single(Host.Alarms);
             Assert.Equal(0f, Device.Main.Run(() => Global.NoiseExposure));
             var due = DateTimeOffset.FromUnixTimeMilliseconds(Host.Alarms[0].time).LocalDateTime;
-            Assert.InRange((due - DateTime.Today.AddDays(1).AddHours(8)).TotalSeconds, -1.5, 1.5);
+            Assert.InRange((due - DateTime.Today.AddDays(1).AddHours(8)).TotalSeconds, 0, 1.5);
 
             Device.Main.Run(() => Global.NoiseExposure = 179.9f);
             Thread.Sleep(700);

@@ -55,7 +55,7 @@ namespace SoundCheck.Tests.App
         }
 
         [Fact]
-        public void InfoButtonShowsTheAppInformationAndBackReturns()
+        public void InfoButtonShowsTheAppInformationBackReturnsAndBackAgainLeaves()
         {
             AppRun.Start();
             var text = Device.Main.Run(() => Host.Application.GetString(SoundCheckMono.AndroidApp.Resource.String.app_info_text));
@@ -65,6 +65,8 @@ namespace SoundCheck.Tests.App
             Assert.DoesNotContain("HearingCheckButton", info);
             Ui.Key("back");
             Assert.Contains("Button NoiseCheckButton", Ui.Screen());
+            Ui.Key("back");
+            AppRun.WaitFor(() => Host.Activities.Count == 0, "Back on the start page to end the app");
             AppRun.AssertNoCrash();
         }
 

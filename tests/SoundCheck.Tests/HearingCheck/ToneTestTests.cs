@@ -34,14 +34,18 @@ namespace SoundCheck.Tests.HearingCheck
             AppRun.WaitForScreen("[Start tone test]");
 
             int first = FMOD.System.Played.Count, seen = first;
+            var labels = new List<(int Hz, int Db)>();
             Ui.Dialog("Start tone test");
             var clock = Stopwatch.StartNew();
             while (Device.Main.Run(() => Host.Top?.Activity is TestActivity))
             {
                 var played = FMOD.System.Played;
                 for (; seen < played.Count; seen++)
+                {
+                    labels.Add(Device.Main.Run(() => (Label(Resource.Id.tone_test_freqLabel, "HZ"), Label(Resource.Id.tone_test_dbLabel, "dB"))));
                     if (played[seen].Volume >= ThresholdVolume)
                         Ui.Tap("button");
+                }
                 Assert.True(clock.Elapsed.TotalSeconds < 600, "the tone test did not end\n" + Ui.Screen());
                 Thread.Sleep(20);
             }
@@ -51,6 +55,11 @@ namespace SoundCheck.Tests.HearingCheck
             var pans = tones.Select(t => t.Pan).ToList();
             Assert.Equal(pans.OrderByDescending(p => p), pans);
             Assert.Equal(new[] { -1f, 1f }, pans.Distinct().OrderBy(p => p));
+            // The labels name every tone; each ear starts at 60, each new frequency 10 dB above the last result.
+            var table = new SoundCheckAudio.EarBudsDbTable();
+            Assert.All(tones.Zip(labels), t => Assert.Equal(table.interpolateValue(t.Second.Db, t.Second.Hz), t.First.Volume));
+            var starts = labels.Where((l, i) => i == 0 || l.Hz != labels[i - 1].Hz);
+            Assert.Equal(new[] { (1000, 60), (500, 30), (2000, 30), (4000, 30), (1000, 60), (500, 30), (2000, 30), (4000, 30) }, starts);
 
             var screen = AppRun.WaitForScreen("webview page");
             Assert.Contains("TestResultsActivity", screen);
@@ -65,5 +74,7 @@ namespace SoundCheck.Tests.HearingCheck
             Assert.Contains(saved.GetTitleOrAutomaticTitle(), WorkflowTests.Line(screen, "test_name"));
             AppRun.AssertNoCrash();
         }
+
+        static int Label(int id, string unit) => int.Parse(((Android.Widget.TextView)Host.Top.Activity.FindViewById(id)).Text.Replace(unit, ""));
     }
 }

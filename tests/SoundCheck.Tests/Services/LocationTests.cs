@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
@@ -85,10 +86,11 @@ namespace SoundCheck.Tests.Services
             AppRun.Start(s => { s.Latitude = 45.6; s.Longitude = -93.6; });
             var entered = new List<string>();
             var confirmed = new List<string>();
+            var removed = new List<string>();
             var provider = Device.Main.Run(() =>
             {
                 new GeofenceListener().RegionEntered += (s, e) => entered.Add(e.Value);
-                return new AndroidLocationProvider(Host.Top.Activity, null, null, null, ids => confirmed.AddRange(ids));
+                return new AndroidLocationProvider(Host.Top.Activity, null, null, null, ids => confirmed.AddRange(ids), ids => removed.Add(string.Join(",", ids)));
             });
             Device.Main.Run(() => provider.AddGeofence(45.6, -93.6, "t5-a"));
             AppRun.WaitFor(() => entered.Contains("t5-a"), "the region the device is in entered");
@@ -98,7 +100,16 @@ namespace SoundCheck.Tests.Services
             Device.Main.WaitIdle();
             Assert.Equal(new[] { "t5-a", "t5-b" }, Device.Main.Run(() => confirmed.ToArray()));
             Assert.Equal(1, Device.Main.Run(() => entered.Count(x => x == "t5-a")));
-            Device.Main.Run(() => { provider.RemoveAllGeofences(); provider.DisconnectAndDispose(); });
+
+            // Each remove is confirmed with its ids and leaves the queue; remove-all reports none.
+            foreach (var remove in new Action[] { () => provider.RemoveGeofence("t5-a"), () => provider.RemoveGeofence("t5-b"), provider.RemoveAllGeofences })
+            {
+                int before = Device.Main.Run(() => removed.Count);
+                Device.Main.Run(remove);
+                AppRun.WaitFor(() => removed.Count > before, "the remove confirmed");
+            }
+            Assert.Equal(new[] { "t5-a", "t5-b", "" }, Device.Main.Run(() => removed.ToArray()));
+            Device.Main.Run(provider.DisconnectAndDispose);
         }
 
         [Fact]

@@ -53,14 +53,14 @@ namespace SoundCheck.Tests.Services
             var (app, url) = StartServer();
             await using var _ = app;
 
-            await new UserRegistrationWebService(url + "/form").RegisterAsync(Info("ann@example.com") with { ZipCode = "t5-reg" });
-            await new HearingGuideWebService(url + "/form").RequestHearingGuideAsync("Bo", "bo@example.com", "6125550111", "t5-guide");
+            await new UserRegistrationWebService(url + "/form").RegisterAsync(Info("dee+news@example.com") with { FirstName = "Tom & Jerry", PhoneNumber = "+1 612 555 0100", ZipCode = "t5-reg" });
+            await new HearingGuideWebService(url + "/form").RequestHearingGuideAsync("A=B & C", "bo+1@example.com", "+1 612 555 0111", "t5-guide");
 
             var registration = SubmissionOf("t5-reg");
-            Assert.Equal(("ann@example.com", "Ann", "6125550100", "No Appointment"),
+            Assert.Equal(("dee+news@example.com", "Tom & Jerry", "+1 612 555 0100", "No Appointment"),
                 (registration["email"], registration["first_name"], registration["phone_number"], registration["appointment_disposition"]));
             var guide = SubmissionOf("t5-guide");
-            Assert.Equal(("bo@example.com", "Bo", "6125550111", "Brochure Webform"),
+            Assert.Equal(("bo+1@example.com", "A=B & C", "+1 612 555 0111", "Brochure Webform"),
                 (guide["email"], guide["first_name"], guide["phone_number"], guide["campaign_response_type"]));
         }
 
