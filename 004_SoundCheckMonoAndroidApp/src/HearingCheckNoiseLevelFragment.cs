@@ -102,8 +102,7 @@ namespace SoundCheckMono.AndroidApp
 		public override void OnPause()
 		{
 			base.OnPause();
-            // Pauses the logic and keeps it, unlike NoiseCheckFragment, so OnResume can start it
-            // again.
+            // Pauses the logic and keeps it, so OnResume can start it again.
             _viewLogic.Pause();
         }
 

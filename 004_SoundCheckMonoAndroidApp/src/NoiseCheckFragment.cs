@@ -66,8 +66,6 @@ namespace SoundCheckMono.AndroidApp
             public override void OnResume()
         {
             base.OnResume();
-            // OnPause sets _viewLogic to null and this reuses it, so resuming without running
-            // OnCreateView again would meet a null.
             _viewLogic.Resume();
         }
 
@@ -90,8 +88,17 @@ namespace SoundCheckMono.AndroidApp
         public override void OnPause()
         {
             base.OnPause();
-            // The logic and visualization are thrown away on pause, which stops the meter while
-            // the screen is hidden.
+            // The meter is paused while the screen is hidden, and OnResume starts it again.
+            if (_viewLogic != null)
+            {
+                _viewLogic.Pause();
+            }
+        }
+
+        public override void OnDestroy()
+        {
+            base.OnDestroy();
+            // The logic and visualization are thrown away with the fragment.
             if (_viewLogic != null)
             {
                 _viewLogic.Dispose();

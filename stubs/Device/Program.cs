@@ -14,7 +14,8 @@ namespace StandIn.DeviceProgram
   tap ID [N]            tap the N-th shown view with that id (a list: tap LISTID ROW; a drawer item: tap ITEM-ID)
   type ID|dialog TEXT   type into a field, or into the open dialog's field
   seek ID N             move a slider to N
-  key back|volume_up|volume_down
+  key back|home|volume_up|volume_down   (home leaves the app)
+  return                come back to the app after it left (home, or a screen opened outside it)
   menu ITEM-ID|home     choose an options menu item, or the action bar's Up
   dialog BUTTON-TEXT    press a button of the open dialog
   notification N        open notification N
@@ -65,6 +66,7 @@ namespace StandIn.DeviceProgram
                 case "dialog": Ui.Dialog(line.Substring("dialog ".Length)); break;
                 case "notification": Ui.Notification(Number(1)); break;
                 case "alarms": Ui.Alarms(); break;
+                case "return": Ui.Return(); break;
                 case "set": Device.Set(Arg(1), line.Split(' ', 3)[2]); break;
                 case "wait": Thread.Sleep(TimeSpan.FromSeconds(double.Parse(Arg(1), CultureInfo.InvariantCulture))); break;
                 case "screen": break;

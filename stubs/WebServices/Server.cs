@@ -62,16 +62,6 @@ namespace StandIn.WebServices
             get { lock (Gate) return _uploads.ToArray(); }
         }
 
-        /// <summary>Forgets the recorded submissions and uploads.</summary>
-        public static void ClearRecorded()
-        {
-            lock (Gate)
-            {
-                _submissions.Clear();
-                _uploads.Clear();
-            }
-        }
-
         /// <summary>
         /// Builds and starts the server (not blocking), serving eventsFile at /events (default
         /// DATA/events.json); the caller stops it with StopAsync/DisposeAsync.

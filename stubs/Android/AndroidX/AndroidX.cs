@@ -124,8 +124,8 @@ namespace AndroidX.Core.App
         public static void RequestPermissions(Activity activity, string[] permissions, int requestCode) =>
             Host.RequestPermissions(activity, permissions, requestCode);
 
-        /// <summary>The device never asks for a rationale: a refusal counts as "don't ask again".</summary>
-        public static bool ShouldShowRequestPermissionRationale(Activity activity, string permission) => false;
+        /// <summary>True when the device's permission is "denied" (may be asked again); "refused" counts as "don't ask again".</summary>
+        public static bool ShouldShowRequestPermissionRationale(Activity activity, string permission) => Device.Settings.PermissionRationale;
     }
 
     public class NotificationCompat

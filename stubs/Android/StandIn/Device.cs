@@ -90,6 +90,8 @@ namespace StandIn
         public string Model = "Pixel 7";
         public string Manufacturer = "Google";
         public bool PermissionGranted = true;
+        /// <summary>Refused but may be asked again ("denied"): the app is told to show its rationale.</summary>
+        public bool PermissionRationale;
         /// <summary>Detected activity type (Play services codes) and its confidence.</summary>
         public int ActivityType = 3, ActivityConfidence = 100;
         public bool PlayServices = true;
@@ -126,7 +128,10 @@ namespace StandIn
                 case "gps": Gps = IsOn(value); break;
                 case "model": Model = value; break;
                 case "manufacturer": Manufacturer = value; break;
-                case "permission": PermissionGranted = IsOn(value) || value == "granted"; break;
+                case "permission":
+                    PermissionGranted = IsOn(value) || value == "granted";
+                    PermissionRationale = value == "denied";
+                    break;
                 case "activity":
                     var act = value.Split(',');
                     ActivityType = int.Parse(act[0], CultureInfo.InvariantCulture);

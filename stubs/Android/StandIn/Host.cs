@@ -29,6 +29,9 @@ namespace StandIn
 
         public static ActivityRecord Top => _stack.LastOrDefault();
 
+        /// <summary>True from leaving the app (Home, or an intent opened outside it) until Return.</summary>
+        public static bool InBackground { get; private set; }
+
         /// <summary>
         /// Starts the app as Android does: builds the [Application] class through its
         /// (IntPtr, JniHandleOwnership) constructor, calls OnCreate, then starts the
@@ -37,6 +40,7 @@ namespace StandIn
         public static void Launch(Assembly app)
         {
             Device.App = app;
+            InBackground = false;
             var appType = app.GetTypes().Single(t => t.GetCustomAttribute<ApplicationAttribute>() != null);
             var launcher = app.GetTypes().Single(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
             Device.Main.Run(() =>
@@ -98,8 +102,10 @@ namespace StandIn
             if (type == null || !typeof(Activity).IsAssignableFrom(type))
             {
                 Device.Report("intent", "opened outside the app: " + intent);
+                Leave();
                 return;
             }
+            InBackground = false;
             var previous = Top;
             if (intent.Flags.HasFlag(ActivityFlags.ClearTop))
             {
@@ -156,6 +162,26 @@ namespace StandIn
                     Resume(Top);
                 }
             });
+        }
+
+        /// <summary>Leaves the app, as Home or another app's screen does: the top activity and its fragments pause.</summary>
+        public static void Leave()
+        {
+            if (InBackground || Top == null)
+                return;
+            InBackground = true;
+            Pause(Top);
+            Device.Report("app", "in the background");
+        }
+
+        /// <summary>Comes back to the app: the top activity and its fragments resume.</summary>
+        public static void Return()
+        {
+            if (!InBackground)
+                throw new InvalidOperationException("the app is not in the background");
+            InBackground = false;
+            if (Top != null && !Top.Resumed)
+                Resume(Top);
         }
 
         static void Resume(ActivityRecord record)
@@ -232,7 +258,7 @@ namespace StandIn
         public static void RequestPermissions(Activity activity, string[] permissions, int requestCode)
         {
             var granted = Device.Settings.PermissionGranted;
-            Device.Report("permission", string.Join(", ", permissions) + (granted ? " granted" : " refused"));
+            Device.Report("permission", string.Join(", ", permissions) + (granted ? " granted" : Device.Settings.PermissionRationale ? " denied" : " refused"));
             var results = permissions.Select(_ => granted ? Android.Content.PM.Permission.Granted : Android.Content.PM.Permission.Denied).ToArray();
             Device.Main.Post(() => activity.OnRequestPermissionsResult(requestCode, permissions, results));
         }

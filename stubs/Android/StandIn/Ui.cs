@@ -24,6 +24,8 @@ namespace StandIn
                 var top = Host.Top;
                 if (top == null)
                     return "(no activity: the app is closed)\n";
+                if (Host.InBackground)
+                    return "(the app is in the background: return comes back)\n";
                 var text = new StringBuilder();
                 text.Append("== ").Append(top.Activity.GetType().FullName);
                 if (top.Title != null)
@@ -146,10 +148,16 @@ namespace StandIn
             return views[n - 1];
         }
 
-        static void Act(Action action)
+        /// <summary>Runs a user's action on the main thread; one on the app's screen needs the app in the foreground.</summary>
+        static void Act(Action action, bool onScreen = true)
         {
             Device.Main.WaitIdle();
-            Device.Main.Run(action);
+            Device.Main.Run(() =>
+            {
+                if (onScreen && Host.InBackground)
+                    throw new InvalidOperationException("the app is in the background: return comes back");
+                action();
+            });
             Device.Main.WaitIdle();
         }
 
@@ -204,9 +212,14 @@ namespace StandIn
         /// <summary>Drags a shown seek bar to a position.</summary>
         public static void Seek(string idName, int progress) => Act(() => FindOne<SeekBar>(idName).Drag(progress));
 
-        /// <summary>Presses a key: back, volume_up or volume_down.</summary>
+        /// <summary>Presses a key: back, volume_up or volume_down; home leaves the app.</summary>
         public static void Key(string name) => Act(() =>
         {
+            if (name == "home")
+            {
+                Host.Leave();
+                return;
+            }
             var code = name switch
             {
                 "back" => Keycode.Back,
@@ -215,7 +228,7 @@ namespace StandIn
                 _ => throw new ArgumentException("unknown key " + name)
             };
             Host.Top?.Activity.OnKeyDown(code, new KeyEvent(KeyEventActions.Down, code));
-        });
+        }, name != "home");
 
         /// <summary>Chooses an options menu item by id name, or "home" (the action bar's Up).</summary>
         public static void Menu(string item) => Act(() =>
@@ -231,8 +244,11 @@ namespace StandIn
         public static void Dialog(string buttonText) => Act(() =>
             (Host.TopDialog ?? throw new InvalidOperationException("no dialog")).Press(buttonText));
 
-        public static void Notification(int id) => Act(() => Host.OpenNotification(id));
+        public static void Notification(int id) => Act(() => Host.OpenNotification(id), false);
 
-        public static void Alarms() => Act(Host.FireAlarms);
+        public static void Alarms() => Act(Host.FireAlarms, false);
+
+        /// <summary>Comes back to the app after it left.</summary>
+        public static void Return() => Act(Host.Return, false);
     }
 }

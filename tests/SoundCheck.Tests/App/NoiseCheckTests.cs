@@ -98,6 +98,7 @@ namespace SoundCheck.Tests.App
             Assert.Contains("dialog: \"Please turn on location\"", AppRun.WaitForScreen("[Settings]"));
             Ui.Dialog("Settings");
             Assert.Contains(Device.Reports, r => r.StartsWith("intent: opened outside the app:") && r.Contains("LOCATION_SOURCE_SETTINGS"));
+            Ui.Return();
             Ui.Key("back");
             Ui.Tap("NoiseCheckButton");
             var later = Ui.Screen();
@@ -109,6 +110,19 @@ namespace SoundCheck.Tests.App
             AppRun.WaitForScreen("[Cancel]");
             Ui.Dialog("Cancel");
             Assert.Contains("noisecheck_imageview", Ui.Screen());
+            AppRun.AssertNoCrash();
+        }
+
+        [Fact]
+        public void HomeAndBackDuringANoiseCheckShowsTheMeterRunningAgain()
+        {
+            OpenNoiseCheck(s => { s.Mic = Loud; s.Latitude = 45.0; s.Longitude = -93.5; });
+            AppRun.WaitForScreen("tvCurrentLevel \"82\"");
+            Ui.Key("home");
+            Assert.Contains("in the background", Ui.Screen());
+            Device.Set("mic", Quiet);
+            Ui.Return();
+            AppRun.WaitForScreen("tvCurrentLevel \"50\"");
             AppRun.AssertNoCrash();
         }
 

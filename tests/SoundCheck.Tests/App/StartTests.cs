@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using SoundCheckMono.AndroidApp;
 using StandIn;
 using Xunit;
@@ -25,7 +26,7 @@ namespace SoundCheck.Tests.App
         }
 
         [Fact]
-        public void RefusedPermissionShowsThePromptWhoseButtonOpensAppSettings()
+        public void RefusedPermissionPromptOpensAppSettingsAndADenialIsAskedAgainOnResume()
         {
             AppRun.Start(s => s.PermissionGranted = false);
             var screen = AppRun.WaitForScreen("dialog: \"Microphone access needed\"");
@@ -34,6 +35,18 @@ namespace SoundCheck.Tests.App
             Ui.Dialog("OK");
             Assert.Contains(Device.Reports, r => r.StartsWith("intent: opened outside the app:")
                 && r.Contains("APPLICATION_DETAILS_SETTINGS") && r.Contains("package:soundcheckmono.androidapp"));
+            Assert.Contains("in the background", Ui.Screen());
+            Device.Set("permission", "granted");
+            Ui.Return();
+            Assert.DoesNotContain("dialog:", Ui.Screen());
+            Assert.Single(Device.Reports, r => r.StartsWith("permission:"));
+
+            // Denied but may be asked again: no settings prompt, and the next resume asks again.
+            AppRun.Start(s => s.Apply("permission", "denied"));
+            Assert.DoesNotContain("dialog:", Ui.Screen());
+            Ui.Key("home");
+            Ui.Return();
+            Assert.Equal(2, Device.Reports.Count(r => r == "permission: android.permission.RECORD_AUDIO denied"));
             AppRun.AssertNoCrash();
         }
 
@@ -73,13 +86,11 @@ namespace SoundCheck.Tests.App
         [Fact]
         public void PermissionPromptShowsOnTheStartPageAgainAfterANoiseCheck()
         {
-            AppRun.Start(s => s.PermissionGranted = false);
-            AppRun.WaitForScreen("Microphone access needed");
-            Ui.Dialog("OK");
+            AppRun.Start(s => s.Apply("permission", "denied"));
             Ui.Tap("NoiseCheckButton");
             AppRun.WaitForScreen("noisecheck_imageview");
-            AppRun.WaitForScreen("Microphone access needed");
-            Ui.Dialog("OK");
+            // Asked again on the noise check, the user now chooses "don't ask again".
+            Device.Set("permission", "refused");
             Ui.Key("back");
             AppRun.WaitForScreen("HearingCheckButton");
             AppRun.WaitForScreen("dialog: \"Microphone access needed\"", 3);

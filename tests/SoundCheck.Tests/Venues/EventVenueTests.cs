@@ -111,6 +111,21 @@ namespace SoundCheck.Tests.Venues
         });
 
         [Fact]
+        public Task ComingBackFromTheGpsPromptsSettingsWithGpsOnLooksUpTheVenue() => WithEventsService(() =>
+        {
+            var data = AppRun.NewFolder();
+            AppRun.Start(s => { s.Latitude = ArenaLat; s.Longitude = ArenaLon; s.Gps = false; s.Mic = AppRun.Wav(1.0); }, data);
+            WaitForStore(data);
+            Ui.Tap("NoiseCheckButton");
+            AppRun.WaitForScreen("[Settings]");
+            Ui.Dialog("Settings");
+            Device.Set("gps", "on");
+            Ui.Return();
+            AppRun.WaitForScreen("title_textview \"Tonight header\"");
+            AppRun.AssertNoCrash();
+        });
+
+        [Fact]
         public Task HearingProtectionShowsTheEventAndBackReturnsToTheVenueThenLeaves() => WithEventsService(() =>
         {
             WaitForStore(StartAt(ArenaLat, ArenaLon));
