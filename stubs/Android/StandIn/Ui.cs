@@ -213,13 +213,16 @@ namespace StandIn
         public static void Seek(string idName, int progress) => Act(() => FindOne<SeekBar>(idName).Drag(progress));
 
         /// <summary>Presses a key: back, volume_up or volume_down; home leaves the app.</summary>
-        public static void Key(string name) => Act(() =>
+        public static void Key(string name)
         {
             if (name == "home")
-            {
-                Host.Leave();
-                return;
-            }
+                Act(Host.Leave, false);
+            else
+                Act(() => PressKey(name));
+        }
+
+        static void PressKey(string name)
+        {
             var code = name switch
             {
                 "back" => Keycode.Back,
@@ -228,7 +231,7 @@ namespace StandIn
                 _ => throw new ArgumentException("unknown key " + name)
             };
             Host.Top?.Activity.OnKeyDown(code, new KeyEvent(KeyEventActions.Down, code));
-        }, name != "home");
+        }
 
         /// <summary>Chooses an options menu item by id name, or "home" (the action bar's Up).</summary>
         public static void Menu(string item) => Act(() =>
