@@ -73,7 +73,7 @@ namespace Zenrovio.SoundCheck.Common
                     streamWriter.Write(requestValues);
                 }
 
-                await request.GetResponseAsync();
+                (await request.GetResponseAsync()).Dispose();
             }
             catch (WebException e)
             {

@@ -139,6 +139,7 @@ namespace HearingTestLogic_MonoTouch
 		public void play() {
 			status = TestStatus.InProgress;
 			playToneWithDefaultSettings ();
+			_timeOfLastRestart = DateTime.Now;
 		}
 
 		public void pause ()

@@ -35,6 +35,7 @@ namespace SoundCheckAudio
 		private uint currentChannel = 10000;
 		private int systemFreq;
 		private Channel channel;
+		private Sound toneSound;
 
 		public FMODAudioPlayer ()
 		{}
@@ -130,7 +131,6 @@ namespace SoundCheckAudio
 			// Must match the buffer, since FMOD reads length, channels, rate and format from
 			// exinfo when opening memory.
 			exinfo.decodebuffersize = (uint)systemFreq;
-			exinfo.length = totalSampleCount;
 			exinfo.numchannels = 1;
 			exinfo.defaultfrequency = systemFreq;
 			exinfo.format = SOUND_FORMAT.PCM16;
@@ -138,12 +138,21 @@ namespace SoundCheckAudio
 			byte[] byteBuffer = GetBuffer(header, format, chunk);
 
 			int bufferlength = byteBuffer.Length;
+			exinfo.length = (uint)bufferlength;
+
+			// Only the last tone is tracked, so its sound is released before the next is made.
+			if (toneSound != null)
+			{
+				result = toneSound.release();
+				ERRCHECK(result);
+			}
 
 			Sound sound = null;
 			// OPENMEMORY treats byteBuffer as a complete WAV file image, so the header fields must
 			// be consistent with the data.
 			result = system.createSound(byteBuffer, MODE._2D | MODE.SOFTWARE | MODE.OPENMEMORY, ref exinfo, ref sound);
 			ERRCHECK (result);
+			toneSound = sound;
 
 			result = system.playSound(CHANNELINDEX.FREE, sound, false, ref channel);
 			ERRCHECK (result);
@@ -181,12 +190,11 @@ namespace SoundCheckAudio
 			int numberOfPulses = pulses;
 			int systemSampleRate = systemFreq;
 
-			// The shift halves the count to turn the doubled byte-based length back into samples,
-			// e.g. 200 ms at 44100 Hz gives 200*44/2 = 4400. The rate is truncated to whole kHz
-			// first.
-			uint samplesForToneDuration = Convert.ToUInt32((toneDuration * (systemSampleRate/1000)) >> 1);
-			uint samplesForSilentDuration = Convert.ToUInt32((silenceDuration * (systemSampleRate/1000)) >> 1);
-			// The ramp is 5% of the tone, capped at 128 samples, e.g. 4400 samples give 220 and
+			// Mono samples, e.g. 200 ms at 44100 Hz gives 200*44 = 8800. The rate is truncated to
+			// whole kHz first.
+			uint samplesForToneDuration = Convert.ToUInt32(toneDuration * (systemSampleRate/1000));
+			uint samplesForSilentDuration = Convert.ToUInt32(silenceDuration * (systemSampleRate/1000));
+			// The ramp is 5% of the tone, capped at 128 samples, e.g. 8800 samples give 440 and
 			// are cut to 128.
 			uint samplesForRiseFall = Convert.ToUInt32(samplesForToneDuration * .05f);
 			
@@ -315,7 +323,7 @@ namespace SoundCheckAudio
 
 			bool playing = false;
 			result = channel.isPlaying(ref playing);
-			ERRCHECK(result);
+			if (result != FMOD.RESULT.ERR_INVALID_HANDLE) ERRCHECK(result);
 			if (playing)
 			{
 				result = channel.stop();
@@ -356,7 +364,7 @@ namespace SoundCheckAudio
 
 			bool playing = false;
 			result = channel.isPlaying(ref playing);
-			ERRCHECK(result);
+			if (result != FMOD.RESULT.ERR_INVALID_HANDLE) ERRCHECK(result);
 			if (playing)
 			{
 				result = channel.setPaused(true);
@@ -379,7 +387,7 @@ namespace SoundCheckAudio
 
 			bool paused = false;
 			result = channel.getPaused(ref paused);
-			ERRCHECK(result);
+			if (result != FMOD.RESULT.ERR_INVALID_HANDLE) ERRCHECK(result);
 			if (paused)
 			{
 				result = channel.setPaused(false);

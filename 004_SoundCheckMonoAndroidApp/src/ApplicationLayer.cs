@@ -155,9 +155,8 @@ namespace SoundCheckMono.AndroidApp
         {
             var email = new Intent(Android.Content.Intent.ActionSend);
             email.SetType("message/rfc822");
-            // The address is passed as a parsed Uri, and null becomes an empty string so Parse
-            // gets a value.
-            email.PutExtra(Android.Content.Intent.ExtraEmail, Android.Net.Uri.Parse(address ?? string.Empty));
+            // The recipients extra is a string array; null becomes an empty string.
+            email.PutExtra(Android.Content.Intent.ExtraEmail, new string[] { address ?? string.Empty });
             if (!String.IsNullOrEmpty(attachment))
             {
                 // The attachment is resolved against the external storage root, and the file URI
@@ -186,9 +185,9 @@ namespace SoundCheckMono.AndroidApp
         public void OpenPhone(String number)
         {
 
-            // Anything except letters, digits, underscore and dot is removed. For example, "+1
-            // (800) 555-0100" becomes "18005550100", and the plus sign is lost.
-            number = Regex.Replace(number, "[^a-zA-Z0-9_.]+", "", RegexOptions.Compiled);
+            // Anything except letters, digits, underscore, dot and plus is removed. For example,
+            // "+1 (800) 555-0100" becomes "+18005550100".
+            number = Regex.Replace(number, "[^a-zA-Z0-9_.+]+", "", RegexOptions.Compiled);
 
             Intent intent = new Intent(Intent.ActionDial);
             // The dial action only fills in the dialer and does not place a call.

@@ -65,9 +65,9 @@ namespace SoundCheckMono.AndroidApp
 
         public override void OnViewCreated(View view, Bundle savedInstanceState)
         {
-            // Adds a menu provider each time the view is created, so re-creating the view can add
-            // duplicate menu entries.
-            Activity.AddMenuProvider(new MenuProviderEx(_context));
+            // The provider goes with this view, so a new view adds it again rather than a second
+            // one.
+            Activity.AddMenuProvider(new MenuProviderEx(Activity), ViewLifecycleOwner);
         }
 
 		private void InitView()
@@ -189,6 +189,7 @@ namespace SoundCheckMono.AndroidApp
             }
 
        	    _isDisposed = true;
+            base.Dispose(disposing);
         }
 
         private void DisposeNoiseLevel()
@@ -209,8 +210,7 @@ namespace SoundCheckMono.AndroidApp
         }
 
         /// <summary>
-        /// Menu handler that opens the results from _context, which has to be set through the
-        /// Context constructor.
+        /// Menu handler that opens the results from the given context.
         /// </summary>
         class MenuProviderEx : Java.Lang.Object, IMenuProvider
         {

@@ -198,18 +198,18 @@ namespace SoundCheckMono.AndroidApp
                 }
                 else
                 {
-                    ActionBar.SetDisplayHomeAsUpEnabled(true);
-                    ActionBar.SetDisplayShowHomeEnabled(false);
-                    ActionBar.SetDisplayUseLogoEnabled(false);
+                    SupportActionBar.SetDisplayHomeAsUpEnabled(true);
+                    SupportActionBar.SetDisplayShowHomeEnabled(false);
+                    SupportActionBar.SetDisplayUseLogoEnabled(false);
                     StadiumActionBar ac = new StadiumActionBar(this);
 
                     ac.Init(currentEvent.Header);
 
                     // Replaces the display options set above, showing only the custom
                     // StadiumActionBar view and the up arrow.
-                    ActionBar.DisplayOptions = ActionBarDisplayOptions.ShowCustom | ActionBarDisplayOptions.HomeAsUp;
+                    SupportActionBar.DisplayOptions = (int)(ActionBarDisplayOptions.ShowCustom | ActionBarDisplayOptions.HomeAsUp);
 
-                    ActionBar.SetCustomView(ac, new ActionBar.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent));
+                    SupportActionBar.SetCustomView(ac, new AndroidX.AppCompat.App.ActionBar.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent));
 
                     var tx = FragmentManager.BeginTransaction();
 

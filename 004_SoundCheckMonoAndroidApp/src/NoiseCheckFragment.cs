@@ -72,17 +72,8 @@ namespace SoundCheckMono.AndroidApp
         public override void OnTrimMemory(TrimMemory level)
         {
             base.OnTrimMemory(level);
-            if (_viewLogic != null)
-            {
-                _viewLogic.Dispose();
-                _viewLogic = null;
-            }
-
-            if (_visualizationView != null)
-            {
-                _visualizationView.Dispose();
-                _visualizationView = null;
-            }
+            // The logic and visualization are still in use while the fragment lives (the level
+            // comes while it is shown, or hidden before a resume); OnDestroy releases them.
         }
 
         public override void OnPause()
@@ -192,6 +183,7 @@ namespace SoundCheckMono.AndroidApp
             }
 
             _isDisposed = true;
+            base.Dispose(disposing);
         }
         #endregion
     }

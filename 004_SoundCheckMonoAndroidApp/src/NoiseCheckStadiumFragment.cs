@@ -91,37 +91,28 @@ namespace SoundCheckMono.AndroidApp
         public override void OnResume()
         {
             base.OnResume();
-            // _viewLogic is created only in OnCreateView, while OnPause nulls it. Resuming without
-            // the view being rebuilt would dereference null here.
             _viewLogic.Resume();
         }
 
         public override void OnTrimMemory(TrimMemory level)
         {
             base.OnTrimMemory(level);
-
-            // Releases the bitmap and meter objects when the system asks for memory; they are
-            // rebuilt only by OnCreateView.
-            if (_geoParent.GetSoundCheckEvent() != null && _stadiumImage != null) {
-                Utils.RecycleBitmap(_stadiumImage);
-                _stadiumImage.SetImageBitmap(null);
-                _stadiumImage.SetImageDrawable(null);
-                _stadiumImage.Dispose();
-                _stadiumImage = null;
-            }
-            if (_viewLogic != null) {
-                _viewLogic.Dispose ();
-                _viewLogic = null;
-            }
-            if (_visualizationView != null) {
-                _visualizationView.Dispose ();
-                _visualizationView = null;
-            }
+            // The bitmap and meter objects are still in use while the view lives; they are
+            // released with it in OnDestroyView.
         }
 
         public override void OnPause() 
         {
             base.OnPause();
+            // The meter is paused while the screen is hidden, and OnResume starts it again.
+            if (_viewLogic != null) {
+                _viewLogic.Pause ();
+            }
+        }
+
+        public override void OnDestroyView() 
+        {
+            base.OnDestroyView();
             if (_viewLogic != null) {
                 _viewLogic.Dispose ();
                 _viewLogic = null;
@@ -130,8 +121,7 @@ namespace SoundCheckMono.AndroidApp
                 _visualizationView.Dispose ();
                 _visualizationView = null;
             }
-            // The image is released on every pause. Coming back without rebuilding the view shows
-            // no image.
+            // The image goes with the view; OnCreateView shows it again.
             if (_geoParent.GetSoundCheckEvent() != null && _stadiumImage != null) {
                 Utils.RecycleBitmap(_stadiumImage);
                 _stadiumImage.SetImageBitmap(null);
@@ -203,8 +193,8 @@ namespace SoundCheckMono.AndroidApp
 
         protected override void Dispose(bool disposing)
         {
-            // Guards against repeat calls, since OnPause or OnTrimMemory may already have nulled
-            // some fields.
+            // Guards against repeat calls, since OnDestroyView may already have nulled some
+            // fields.
             if (_isDisposed) return;
 
             if (disposing)
@@ -227,6 +217,7 @@ namespace SoundCheckMono.AndroidApp
                 System.GC.Collect();
             }
             _isDisposed = true;
+            base.Dispose(disposing);
         }
     }
 }

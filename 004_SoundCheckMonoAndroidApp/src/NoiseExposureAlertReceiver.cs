@@ -19,7 +19,7 @@ namespace SoundCheckMono.AndroidApp
             resultActivityIntent.SetFlags(ActivityFlags.ClearTop);
 
             PendingIntent pendingIntent = PendingIntent.GetActivity(Application.Context, 0, resultActivityIntent,
-                                                                    PendingIntentFlags.UpdateCurrent);
+                                                                    PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Immutable);
 
             // A fixed id means a new reminder replaces the one still showing instead of adding
             // another.
@@ -35,13 +35,13 @@ namespace SoundCheckMono.AndroidApp
         }
 
         /// <summary>
-        /// Cancel only matches the PendingIntent when the intent matches the one SetAlarm used, so
-        /// both have to target this receiver with request code 0.
+        /// Cancel only matches the PendingIntent when it matches the one SetAlarm used, so both
+        /// have to target this receiver with request code 0 and the same flags.
         /// </summary>
         public static void CancelAlarm(Context context)
         {
             Intent intent = new Intent(context, typeof(NoiseExposureAlertReceiver));
-            PendingIntent sender = PendingIntent.GetBroadcast(context, 0, intent, 0);
+            PendingIntent sender = PendingIntent.GetBroadcast(context, 0, intent, PendingIntentFlags.OneShot | PendingIntentFlags.Immutable);
             AlarmManager manager = context.GetSystemService(Context.AlarmService) as AlarmManager;
             manager.Cancel(sender);
         }
@@ -59,8 +59,9 @@ namespace SoundCheckMono.AndroidApp
             AlarmManager alarmManager = context.GetSystemService(Context.AlarmService) as AlarmManager;
 
             Intent intent = new Intent(context, typeof(NoiseExposureAlertReceiver));
-            // OneShot lets the PendingIntent be used only once.
-            PendingIntent pendingIntent = PendingIntent.GetBroadcast(context, 0, intent, PendingIntentFlags.OneShot);
+            // OneShot lets the PendingIntent be used only once. Android 12 and later also need a
+            // mutability flag.
+            PendingIntent pendingIntent = PendingIntent.GetBroadcast(context, 0, intent, PendingIntentFlags.OneShot | PendingIntentFlags.Immutable);
 
             alarmManager.Set(AlarmType.RtcWakeup, timeInterval, pendingIntent);            
         }

@@ -46,7 +46,8 @@ namespace SoundCheckMono.AndroidApp
 
 		public override ParcelFileDescriptor OpenFile (Uri uri, string mode)
 		{
-			var file = new Java.IO.File (uri.Path);
+			// Only a file of the app's files folder is served, by its name (the last path segment).
+			var file = Context.GetFileStreamPath (uri.LastPathSegment);
 
 			if (file.Exists ()) {
 				return ParcelFileDescriptor.Open (file, ParcelFileMode.ReadOnly);

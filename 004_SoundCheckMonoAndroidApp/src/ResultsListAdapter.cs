@@ -53,22 +53,28 @@ namespace SoundCheckMono.AndroidApp
 			name.Text = Tests [position].GetTitleOrAutomaticTitle ();
 			date.Text = Tests [position].Time.ToString ("G");
 
-			delete.Click += (object sender, EventArgs e) => 
-			{
-				if(DeleteTest != null)
+			// A reused row keeps the handlers it got when inflated; its tags carry the position
+			// it shows now.
+			delete.Tag = position;
+			email.Tag = position;
+			if (convertView == null) {
+				delete.Click += (object sender, EventArgs e) => 
 				{
-					DeleteTest (this, new TestSelectedEventArgs (){ Id = Tests [position].Id });
-				}
-			};
+					if(DeleteTest != null)
+					{
+						DeleteTest (this, new TestSelectedEventArgs (){ Id = Tests [(int)delete.Tag].Id });
+					}
+				};
 
-			email.Click += (object sender, EventArgs e) => 
-			{
-				if(EmailTest != null)
+				email.Click += (object sender, EventArgs e) => 
 				{
-					EmailTest(this, new TestSelectedEventArgs (){ Id = Tests [position].Id });
-				}
-			
-			};
+					if(EmailTest != null)
+					{
+						EmailTest(this, new TestSelectedEventArgs (){ Id = Tests [(int)email.Tag].Id });
+					}
+				
+				};
+			}
 
 			return view;
         }

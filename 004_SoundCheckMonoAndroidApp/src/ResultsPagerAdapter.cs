@@ -39,7 +39,7 @@ namespace SoundCheckMono.AndroidApp
             this.testId = testId;
             this.activity = activity;
             this.root = root;
-            this.Model = new TestResultsModel();
+            this.Model = Utils.BuildTestResultsModel(activity, TinyIoC.TinyIoCContainer.Current.Resolve<HearingTestLogic_MonoTouch.ITestResultsRepository>().GetTestResults(testId).ToneTestResults);
             // Serialized once here, so every page gets the same JSON text.
             this.json = Model.ToJson();
         }

@@ -142,7 +142,9 @@ namespace SoundCheckMono.AndroidApp
                     // The flag is set only once the post runs on the UI thread, so taps before
                     // then can still open a second dialog.
                     done = false;
-                    alert.Show();
+                    // Back or a tap outside cancels the dialog without a button, so it clears the
+                    // flag too.
+                    alert.Show().CancelEvent += (senderAlert, args) => done = true;
                 });
             }
         }

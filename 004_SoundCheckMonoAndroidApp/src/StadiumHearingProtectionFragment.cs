@@ -51,20 +51,13 @@ namespace SoundCheckMono.AndroidApp
         public override void OnTrimMemory(TrimMemory level)
         {
             base.OnTrimMemory(level);
-
-            // Releases the image bitmap under memory pressure; only OnCreateView restores it.
-            if (_parent.GetSoundCheckEvent() != null && _image != null) {
-                        Utils.RecycleBitmap(_image);
-                        _image.SetImageBitmap(null);
-                _image.SetImageDrawable(null);
-                        _image.Dispose();
-                        _image = null;
-                    }
+            // The image is still shown while the view lives; OnDestroyView releases it.
         }
 
-        public override void OnPause()
+        public override void OnDestroyView()
         {
-            base.OnPause();
+            base.OnDestroyView();
+            // The image goes with the view; OnCreateView shows it again.
             if (_parent.GetSoundCheckEvent() != null && _image != null) {
                         Utils.RecycleBitmap(_image);
                         _image.SetImageBitmap(null);
@@ -95,8 +88,8 @@ namespace SoundCheckMono.AndroidApp
 
         protected override void Dispose(bool disposing)
         {
-            // Makes disposal run once, even though the same fields may already be cleared on
-            // pause.
+            // Makes disposal run once, even though the same fields may already be cleared with
+            // the view.
             if (_isDisposed) return;
 
             if (disposing)
@@ -123,6 +116,7 @@ namespace SoundCheckMono.AndroidApp
                 System.GC.Collect();
             }
             _isDisposed = true;
+            base.Dispose(disposing);
         }
     }
 }

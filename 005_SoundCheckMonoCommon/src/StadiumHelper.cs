@@ -13,7 +13,7 @@ namespace SoundCheckMono.Common {
 				return Strings.CenturyLink;
 			case Stadium.Vikings:
 				return Strings.TCF;
-			case Stadium.Test:
+			case Stadium.Tech2:
 				return Strings.Tech2;
 			default:
 				return string.Empty;

@@ -27,7 +27,7 @@ namespace SoundCheckMono.Common
 		/// <summary>
 		/// Calling this while already recording does nothing. The recorder writes to /dev/null
 		/// because only its amplitude is read. If Start throws IllegalStateException, the flag
-		/// stays false.
+		/// stays false and the recorder is released, so the next Start begins with a new one.
 		/// </summary>
 		public void Start () 
 		{		
@@ -45,6 +45,8 @@ namespace SoundCheckMono.Common
 				_isPlaying = true;
 			} catch (Java.Lang.IllegalStateException e) {
 				e.PrintStackTrace ();
+				_recorder.Release ();
+				_recorder = null;
 			}
 		}
 		

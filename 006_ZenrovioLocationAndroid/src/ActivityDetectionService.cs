@@ -48,8 +48,8 @@ namespace Zenrovio.Location.Android
 			var intent = new Intent(Application.Context, typeof(ActivityDetectionService));
 			// Request code 0 with UpdateCurrent yields the same PendingIntent each time, which
 			// removal needs to match the registration. Recent Android versions require a
-			// mutability flag.
-			return PendingIntent.GetService(Application.Context, 0, intent, PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Immutable);
+			// mutability flag; it is mutable so Play services can fill in the result.
+			return PendingIntent.GetService(Application.Context, 0, intent, PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Mutable);
 		}
 	}
 }

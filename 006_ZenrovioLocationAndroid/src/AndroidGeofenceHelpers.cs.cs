@@ -34,7 +34,7 @@ namespace Zenrovio.Location.Android
 		public static PendingIntent GetGeofencePendingIntent()
 		{
 			var intent = new Intent(Application.Context, typeof(GeofenceService));
-			return PendingIntent.GetService(Application.Context, 0, intent, PendingIntentFlags.UpdateCurrent);
+			return PendingIntent.GetService(Application.Context, 0, intent, PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Mutable);
 		}
 
 		public static bool IsCoordinateInsideRegion(global::Android.Locations.Location fence, ICircularGeoRegion location)

@@ -120,6 +120,8 @@ namespace Zenrovio.Location.Android
 
 		public void StopListeningForUpdates()
 		{
+			// A stop before the client connects cancels the start that OnConnected would replay.
+			_pendingConnection = false;
 			if (_listening)
 			{
 				// Guarded by _listening, so repeated stops do not call RemoveLocationUpdates
@@ -150,9 +152,13 @@ namespace Zenrovio.Location.Android
 				_timer.Dispose();
 			}
 
-			if (_locationClient != null && _locationClient.IsConnected)
+			if (_locationClient != null && (_locationClient.IsConnected || _locationClient.IsConnecting))
 			{
-				LocationServices.FusedLocationApi.RemoveLocationUpdates(_locationClient, this);
+				if (_locationClient.IsConnected)
+				{
+					LocationServices.FusedLocationApi.RemoveLocationUpdates(_locationClient, this);
+				}
+				DisableActivityDetection();
 				_locationClient.Disconnect();
 				_locationClient.Dispose();
 			}
@@ -289,6 +295,7 @@ namespace Zenrovio.Location.Android
 				catch (IntentSender.SendIntentException e)
 				{
 					Log.Error(Tag, "Error trying to connect to play services: " + e);
+					InvokeError(AndroidLocationError.CannotConnectToGooglePlayServices);
 				}
 			}
 			else
@@ -356,7 +363,7 @@ namespace Zenrovio.Location.Android
 
 			// Removing by PendingIntent covers every geofence registered with it, so the whole
 			// remove queue is cleared and an empty ID list is reported.
-			lock (_pendingGeofenceToRemove)
+			lock (_removeLock)
 			{
 				_pendingGeofenceToRemove.Clear();
 				InvokeUnregistrationSuccess(new string[0]);

@@ -48,7 +48,7 @@ namespace Zenrovio.Location.Android
 
 		void ErrorUpdated(AndroidLocationError obj)
 		{
-
+			ErrorWithGeofencing?.Invoke(this, EventArgs.Empty);
 		}
 
 		void RegistrationSucceeded(string[] obj)

@@ -29,6 +29,11 @@ namespace Zenrovio.Location.Android
         // Open the error dialog created by Google Play services
         public override Dialog OnCreateDialog(Bundle savedInstanceState)
         {
+            // Recreated by the system (rotation, restore) without SetDialog: show no dialog.
+            if (mDialog == null)
+            {
+                ShowsDialog = false;
+            }
             // Return the dialog
             return mDialog;
         }

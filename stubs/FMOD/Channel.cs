@@ -75,18 +75,21 @@ namespace FMOD
                 played.LengthMs, played.Volume, played.Pan, Sound.Loop ? ", looping" : "");
         }
 
+        /// <summary>As in FMOD, a channel that has ended or been stopped has given up its handle.</summary>
         RESULT Set(Action<long> change)
         {
             PlayedSound start;
+            bool live;
             lock (_system.Gate)
             {
                 long now = System.Now;
-                if (Update(now))
+                live = Update(now);
+                if (live)
                     change(now);
                 start = TakeStart();
             }
             _system.Announce(this, start);
-            return RESULT.OK;
+            return live ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
         }
 
         public RESULT setVolume(float volume)
@@ -160,7 +163,7 @@ namespace FMOD
             });
         }
 
-        /// <summary>True from playSound until the sound's end or stop(), paused or not.</summary>
+        /// <summary>True from playSound until the sound's end or stop(), paused or not; then ERR_INVALID_HANDLE.</summary>
         public RESULT isPlaying(ref bool isplaying)
         {
             bool playing = false;

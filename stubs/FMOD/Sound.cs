@@ -29,6 +29,12 @@ namespace FMOD
             User = user;
         }
 
+        /// <summary>Frees the sound: channels still playing it stop (without calling back).</summary>
+        public RESULT release()
+        {
+            return Owner.Release(this);
+        }
+
         internal short Sample(long frame, int channel)
         {
             return Data[frame * Channels + channel];

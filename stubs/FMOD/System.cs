@@ -150,6 +150,18 @@ namespace FMOD
             return RESULT.OK;
         }
 
+        internal RESULT Release(Sound sound)
+        {
+            lock (Gate)
+            {
+                long now = Now;
+                foreach (var channel in _channels)
+                    if (channel.Sound == sound && channel.Update(now))
+                        channel.Stopped = true;
+            }
+            return RESULT.OK;
+        }
+
         /// <summary>
         /// Reports channels not reported yet, then calls back (END, once) each channel that reached
         /// its end since the last update and has a callback, on the calling thread.

@@ -146,8 +146,7 @@ namespace SoundCheckAudio.AudioMetering
 
 		public float GetPeakLeveldBFS()
 		{
-			// Also returns the RMS value, not the peak.
-			return GetRMSLeveldBFS (DefaultSamples);
+			return GetPeakLeveldBFS (DefaultSamples);
 		}
 
 		private float GetRMSLeveldBFS(int samples)
@@ -180,6 +179,8 @@ namespace SoundCheckAudio.AudioMetering
 			if (samples > MaxSamples)
 				samples = MaxSamples;
 
+			WaveArray = new float[samples];
+
 			RESULT result;
 
 			result = this.Channel.getWaveData (WaveArray, samples, 0);
@@ -187,8 +188,7 @@ namespace SoundCheckAudio.AudioMetering
 
 			float peak = WaveArray.Max ();
 
-			// Expects WaveArray to be sized already by an RMS call; a peak of 0 gives negative
-			// infinity.
+			// A peak of 0 gives negative infinity.
 			double dBPeak = 20.0f * Math.Log10 (peak);
 
 			return (float)dBPeak;

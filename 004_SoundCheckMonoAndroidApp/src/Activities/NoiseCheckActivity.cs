@@ -73,6 +73,15 @@ namespace SoundCheckMono.AndroidApp.Activities
                 // arrived before the timeout.
                 _currentEvent = null;
                 Utils.GetGlobalApplication(this).AppLayer.ShowProgressDialog (Resources.GetString(Resource.String.acquiring_your_location));
+
+                // A resume can start a new lookup while an old detector still runs. Stopping and
+                // unhooking it keeps it from calling HandleLocationChanged as well.
+                if (_locationDetector != null)
+                {
+                    _locationDetector.StopMonitoring ();
+                    _locationDetector.LocationChanged -= HandleLocationChanged;
+                }
+
                 _locationDetector = new LocationDetector (_geoService);
                 _locationDetector.LocationChanged += HandleLocationChanged;
                 _locationDetector.StartMonitoring ();
@@ -322,6 +331,12 @@ namespace SoundCheckMono.AndroidApp.Activities
         protected override void OnDestroy ()
         {
             base.OnDestroy ();
+
+            if (_locationDetector != null)
+            {
+                _locationDetector.StopMonitoring ();
+                _locationDetector.LocationChanged -= HandleLocationChanged;
+            }
 
             if (_geoService != null)
             {

@@ -293,6 +293,7 @@ namespace SoundCheckMono.AndroidApp.Views
             }
 
             _isDisposed = true;
+            base.Dispose(disposing);
         }
 
         private void DisposeRotationAnimation()

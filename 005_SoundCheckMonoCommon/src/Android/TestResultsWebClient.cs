@@ -40,6 +40,7 @@ namespace SoundCheckMono.Common.Android
 			try {
 
 				response = (HttpWebResponse)request.GetResponse ();				
+				response.Close ();
 				// Returns only the cookies held for baseUrl, not for the full posted address. Web
 				// errors are logged and rethrown.
 				var returnCookies = _cookies.GetCookies(new Uri(baseUrl));

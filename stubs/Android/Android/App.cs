@@ -235,10 +235,14 @@ namespace Android.App
         internal readonly List<(string text, int which, EventHandler<DialogClickEventArgs> handler)> Buttons =
             new List<(string, int, EventHandler<DialogClickEventArgs>)>();
 
+        bool _cancelable = true;
+
         public bool IsShowing { get; private set; }
 
+        public event EventHandler CancelEvent;
+
         public void SetTitle(string title) => Title = title;
-        public void SetCancelable(bool flag) { }
+        public void SetCancelable(bool flag) => _cancelable = flag;
         public void AddContentView(View view, ViewGroup.LayoutParams layoutParams) => View = view;
 
         public void Show()
@@ -251,6 +255,15 @@ namespace Android.App
         {
             IsShowing = false;
             Host.DismissDialog(this);
+        }
+
+        /// <summary>Back on the dialog: a cancelable one closes and raises CancelEvent; another stays.</summary>
+        internal void Back()
+        {
+            if (!_cancelable)
+                return;
+            Dismiss();
+            CancelEvent?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>Presses one of the dialog's buttons: its handler runs, then the dialog closes.</summary>
@@ -310,6 +323,8 @@ namespace Android.App
     {
         public virtual Dialog OnCreateDialog(Bundle savedInstanceState) => null;
 
+        public bool ShowsDialog { get; set; } = true;
+
         public void Show(FragmentManager manager, string tag) => OnCreateDialog(null)?.Show();
     }
 
@@ -318,7 +333,8 @@ namespace Android.App
     {
         OneShot = 0x40000000,
         UpdateCurrent = 0x8000000,
-        Immutable = 0x4000000
+        Immutable = 0x4000000,
+        Mutable = 0x2000000
     }
 
     public class PendingIntent : Java.Lang.Object
@@ -327,33 +343,38 @@ namespace Android.App
 
         readonly Kind _kind;
         readonly int _requestCode;
+        readonly PendingIntentFlags _flags;
 
-        PendingIntent(Kind kind, int requestCode, Intent intent)
+        /// <summary>As on Android 12 and later (the app targets 34), one of Mutable and Immutable is required.</summary>
+        PendingIntent(Kind kind, int requestCode, Intent intent, PendingIntentFlags flags)
         {
+            if ((flags & (PendingIntentFlags.Mutable | PendingIntentFlags.Immutable)) == 0)
+                throw new Java.Lang.IllegalArgumentException(Host.PackageName + ": Targeting S+ (version 31 and above) requires that one of FLAG_IMMUTABLE or FLAG_MUTABLE be specified when creating a PendingIntent.");
             _kind = kind;
             _requestCode = requestCode;
             Intent = intent;
+            _flags = flags;
         }
 
         internal Intent Intent { get; }
 
         public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) =>
-            new PendingIntent(Kind.Activity, requestCode, intent);
+            new PendingIntent(Kind.Activity, requestCode, intent, flags);
 
         public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) =>
-            new PendingIntent(Kind.Broadcast, requestCode, intent);
+            new PendingIntent(Kind.Broadcast, requestCode, intent, flags);
 
         public static PendingIntent GetService(Context context, int requestCode, Intent intent, PendingIntentFlags flags) =>
-            new PendingIntent(Kind.Service, requestCode, intent);
+            new PendingIntent(Kind.Service, requestCode, intent, flags);
 
         /// <summary>Starts the activity, delivers the broadcast or starts the service it stands for.</summary>
         public void Send() => Send(Application.Context, 0, null);
 
-        /// <summary>As Send, with the extras of fillInIntent added to the intent sent.</summary>
+        /// <summary>As Send, with the extras of fillInIntent added to the intent sent (not to an immutable one, as on Android).</summary>
         public void Send(Context context, int code, Intent fillInIntent)
         {
             var intent = new Intent(Intent);
-            if (fillInIntent != null)
+            if (fillInIntent != null && (_flags & PendingIntentFlags.Immutable) == 0)
                 intent.FillIn(fillInIntent);
             switch (_kind)
             {
@@ -363,10 +384,14 @@ namespace Android.App
             }
         }
 
-        public override bool Equals(object obj) =>
-            obj is PendingIntent other && other._kind == _kind && other._requestCode == _requestCode && other.Intent.FilterEquals(Intent);
+        /// <summary>The flags that tell two pending intents apart (UpdateCurrent only acts on creation).</summary>
+        PendingIntentFlags KeyFlags => _flags & ~PendingIntentFlags.UpdateCurrent;
 
-        public override int GetHashCode() => HashCode.Combine(_kind, _requestCode, Intent.FilterHash());
+        public override bool Equals(object obj) =>
+            obj is PendingIntent other && other._kind == _kind && other._requestCode == _requestCode && other.KeyFlags == KeyFlags
+            && other.Intent.FilterEquals(Intent);
+
+        public override int GetHashCode() => HashCode.Combine(_kind, _requestCode, KeyFlags, Intent.FilterHash());
 
         public override string ToString() => _kind + " " + Intent;
     }

@@ -2,6 +2,7 @@
 // URIs, providers, permissions and OS helpers, behaving as the stand-in device.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
 
 namespace Android.Runtime
@@ -114,19 +115,26 @@ namespace Android.Net
         public static Uri FromParts(string scheme, string ssp, string fragment) =>
             new Uri(scheme + ":" + ssp + (fragment == null ? string.Empty : "#" + fragment));
         public static Uri FromFile(Java.IO.File file) => new Uri("file://" + file.AbsolutePath);
+        /// <summary>As Android: the segment is appended as it is (already encoded), after one slash.</summary>
         public static Uri WithAppendedPath(Uri baseUri, string pathSegment) =>
-            new Uri(baseUri._text.TrimEnd('/') + "/" + System.Uri.EscapeDataString(pathSegment));
+            new Uri(baseUri._text.EndsWith("/") ? baseUri._text + pathSegment : baseUri._text + "/" + pathSegment);
 
-        public string Path
+        string EncodedPath
         {
             get
             {
                 var scheme = _text.IndexOf("://", StringComparison.Ordinal);
                 var rest = scheme < 0 ? _text : _text.Substring(scheme + 3);
                 var slash = rest.IndexOf('/');
-                return slash < 0 ? string.Empty : System.Uri.UnescapeDataString(rest.Substring(slash));
+                return slash < 0 ? string.Empty : rest.Substring(slash);
             }
         }
+
+        public string Path => System.Uri.UnescapeDataString(EncodedPath);
+
+        /// <summary>The last segment of the path, decoded (so an encoded slash stays inside it).</summary>
+        public string LastPathSegment =>
+            System.Uri.UnescapeDataString(EncodedPath.Split('/', StringSplitOptions.RemoveEmptyEntries).LastOrDefault() ?? string.Empty);
 
         public override string ToString() => _text;
     }

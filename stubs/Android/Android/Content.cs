@@ -35,7 +35,9 @@ namespace Android.Content
         public string GetString(int resId) => Resources.GetString(resId);
 
         public ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode) => SharedPreferences.Get(name);
-        public Java.IO.File GetFileStreamPath(string name) => new Java.IO.File(Device.FilesDir, name);
+        public Java.IO.File GetFileStreamPath(string name) => name.Contains('/')
+            ? throw new Java.Lang.IllegalArgumentException("File " + name + " contains a path separator")
+            : new Java.IO.File(Device.FilesDir, name);
         public Stream OpenFileOutput(string name, FileCreationMode mode) =>
             new FileStream(Path.Combine(Device.FilesDir, name), mode == FileCreationMode.Append ? FileMode.Append : FileMode.Create);
 
@@ -86,6 +88,7 @@ namespace Android.Content
 
     public enum TrimMemory
     {
+        UiHidden = 20,
         Complete = 80
     }
 
@@ -144,6 +147,7 @@ namespace Android.Content
         public Intent PutExtra(string name, bool value) => Put(name, value);
         public Intent PutExtra(string name, int value) => Put(name, value);
         public Intent PutExtra(string name, Java.Lang.Object value) => Put(name, value);
+        public Intent PutExtra(string name, string[] value) => Put(name, value);
 
         Intent Put(string name, object value)
         {
@@ -160,6 +164,7 @@ namespace Android.Content
         }
 
         public string GetStringExtra(string name) => _extras.Get(name) as string;
+        public string[] GetStringArrayExtra(string name) => _extras.Get(name) as string[];
         public int GetIntExtra(string name, int defaultValue) => _extras.GetInt(name, defaultValue);
         public bool GetBooleanExtra(string name, bool defaultValue) => _extras.GetBoolean(name, defaultValue);
         public Java.Lang.Object GetParcelableExtra(string name) => _extras.Get(name) as Java.Lang.Object;
@@ -225,6 +230,7 @@ namespace Android.Content
 
     public abstract class ContentProvider : Java.Lang.Object
     {
+        public Context Context => Android.App.Application.Context;
         public abstract int Delete(Android.Net.Uri uri, string selection, string[] selectionArgs);
         public abstract string GetType(Android.Net.Uri uri);
         public abstract Android.Net.Uri Insert(Android.Net.Uri uri, ContentValues values);

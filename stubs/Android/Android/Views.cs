@@ -67,6 +67,7 @@ namespace Android.Views
         public ViewGroup Parent { get; internal set; }
         public Drawable Background { get; private set; }
         public bool DrawingCacheEnabled { get; set; }
+        public Java.Lang.Object Tag { get; set; }
         public int Width => 0;
         public int Height => 0;
         public int MeasuredWidth => 0;

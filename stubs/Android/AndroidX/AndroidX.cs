@@ -23,9 +23,10 @@ namespace AndroidX.Fragment.App
 
         public FragmentManager SupportFragmentManager { get; }
 
-        public void AddMenuProvider(IMenuProvider provider)
+        /// <summary>The provider goes when the owner's lifecycle ends.</summary>
+        public void AddMenuProvider(IMenuProvider provider, AndroidX.Lifecycle.ILifecycleOwner owner)
         {
-            Record.MenuProviders.Add(provider);
+            Record.MenuProviders.Add((provider, owner));
             Record.InvalidateMenu();
         }
     }
@@ -33,6 +34,7 @@ namespace AndroidX.Fragment.App
     public class Fragment : FragmentBase
     {
         public FragmentActivity Activity => (FragmentActivity)HostActivity;
+        public AndroidX.Lifecycle.ILifecycleOwner ViewLifecycleOwner => ViewOwner;
     }
 
     public class FragmentManager : Java.Lang.Object
@@ -93,9 +95,25 @@ namespace AndroidX.AppCompat.App
             set => _record.Title = value;
         }
 
+        public int DisplayOptions { get; set; }
+
         public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) => _record.HomeAsUp = showHomeAsUp;
         public void SetDisplayShowHomeEnabled(bool showHome) { }
         public void SetDisplayShowTitleEnabled(bool showTitle) { }
+        public void SetDisplayUseLogoEnabled(bool useLogo) { }
+        public void SetCustomView(View view, LayoutParams layoutParams) => _record.CustomView = view;
+
+        public class LayoutParams : ViewGroup.LayoutParams
+        {
+            public LayoutParams(int width, int height) : base(width, height) { }
+        }
+    }
+}
+
+namespace AndroidX.Lifecycle
+{
+    public interface ILifecycleOwner
+    {
     }
 }
 

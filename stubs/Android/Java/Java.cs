@@ -21,6 +21,15 @@ namespace Java.Lang
         protected virtual void Dispose(bool disposing) { }
 
         public static implicit operator Object(string value) => value == null ? null : new String(value);
+        public static implicit operator Object(int value) => new Integer(value);
+        public static explicit operator int(Object value) => ((Integer)value).IntValue();
+    }
+
+    public class Integer : Object
+    {
+        readonly int _value;
+        public Integer(int value) { _value = value; }
+        public int IntValue() => _value;
     }
 
     public interface ICharSequence
@@ -45,6 +54,11 @@ namespace Java.Lang
     public class IllegalStateException : Exception
     {
         public IllegalStateException(string message) : base(message) { }
+    }
+
+    public class IllegalArgumentException : Exception
+    {
+        public IllegalArgumentException(string message) : base(message) { }
     }
 
     public class Runtime : Object

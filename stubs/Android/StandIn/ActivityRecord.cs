@@ -33,7 +33,9 @@ namespace StandIn
 
         internal FragmentStack AppFragments { get; }
         internal FragmentStack SupportFragments { get; set; }
-        internal readonly List<AndroidX.Core.View.IMenuProvider> MenuProviders = new List<AndroidX.Core.View.IMenuProvider>();
+        /// <summary>Menu providers, each with the view lifecycle it goes with.</summary>
+        internal readonly List<(AndroidX.Core.View.IMenuProvider provider, AndroidX.Lifecycle.ILifecycleOwner owner)> MenuProviders =
+            new List<(AndroidX.Core.View.IMenuProvider, AndroidX.Lifecycle.ILifecycleOwner)>();
 
         internal IEnumerable<FragmentStack> Stacks => SupportFragments == null ? new[] { AppFragments } : new[] { AppFragments, SupportFragments };
 
@@ -64,7 +66,7 @@ namespace StandIn
             {
                 foreach (var fragment in Fragments.Where(f => f.HasMenu))
                     fragment.OnCreateOptionsMenu(menu, inflater);
-                foreach (var provider in MenuProviders.ToList())
+                foreach (var (provider, _) in MenuProviders.ToList())
                     provider.OnCreateMenu(menu, inflater);
                 Activity.OnPrepareOptionsMenu(menu);
                 Menu = menu;
@@ -81,7 +83,7 @@ namespace StandIn
             foreach (var fragment in Fragments.Where(f => f.HasMenu))
                 if (fragment.OnOptionsItemSelected(item))
                     return;
-            foreach (var provider in MenuProviders.ToList())
+            foreach (var (provider, _) in MenuProviders.ToList())
                 if (provider.OnMenuItemSelected(item))
                     return;
         }
@@ -95,6 +97,8 @@ namespace StandIn
         internal string Tag;
         internal bool Created, Resumed, HasMenu;
         internal View RootView;
+        /// <summary>The lifecycle of the fragment's view, from OnCreateView to OnDestroyView.</summary>
+        internal AndroidX.Lifecycle.ILifecycleOwner ViewOwner;
 
         public Context Context => HostActivity;
         public Android.Content.Res.Resources Resources => Android.Content.Res.Resources.Instance;
@@ -105,12 +109,15 @@ namespace StandIn
         public virtual void OnViewCreated(View view, Bundle savedInstanceState) { }
         public virtual void OnResume() { }
         public virtual void OnPause() { }
+        public virtual void OnDestroyView() { }
         public virtual void OnDestroy() { }
         public virtual void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater) { }
         public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
         public void SetHasOptionsMenu(bool hasMenu) => HasMenu = hasMenu;
         public void StartActivity(Intent intent) => HostActivity.StartActivity(intent);
     }
+
+    class ViewLifecycleOwner : Java.Lang.Object, AndroidX.Lifecycle.ILifecycleOwner { }
 
     /// <summary>One activity's fragments of one kind, with their back stack.</summary>
     public class FragmentStack
@@ -189,6 +196,7 @@ namespace StandIn
             fragment.RootView = view;
             if (view != null)
             {
+                fragment.ViewOwner = new ViewLifecycleOwner();
                 parent?.AddView(view);
                 fragment.OnViewCreated(view, null);
             }
@@ -199,12 +207,23 @@ namespace StandIn
         void Remove(FragmentBase fragment, bool keep)
         {
             Pause(fragment);
-            if (fragment.RootView != null)
-                (fragment.RootView.Parent as ViewGroup)?.RemoveView(fragment.RootView);
-            fragment.RootView = null;
+            DestroyView(fragment);
             Added.Remove(fragment);
             if (!keep)
                 Destroy(fragment);
+        }
+
+        /// <summary>Takes the fragment's view away, with the menu providers tied to its lifecycle.</summary>
+        void DestroyView(FragmentBase fragment)
+        {
+            if (fragment.RootView == null)
+                return;
+            (fragment.RootView.Parent as ViewGroup)?.RemoveView(fragment.RootView);
+            fragment.OnDestroyView();
+            fragment.RootView = null;
+            if (_record.MenuProviders.RemoveAll(p => p.owner != null && p.owner == fragment.ViewOwner) > 0)
+                _record.InvalidateMenu();
+            fragment.ViewOwner = null;
         }
 
         static void Resume(FragmentBase fragment)
@@ -223,8 +242,9 @@ namespace StandIn
             fragment.OnPause();
         }
 
-        static void Destroy(FragmentBase fragment)
+        void Destroy(FragmentBase fragment)
         {
+            DestroyView(fragment);
             fragment.Created = false;
             fragment.OnDestroy();
         }

@@ -171,6 +171,9 @@ namespace StandIn
                 return;
             InBackground = true;
             Pause(Top);
+            // As on Android, the app's UI is now hidden: its fragments hear of it.
+            foreach (var fragment in _stack.SelectMany(r => r.Fragments).OfType<Fragment>())
+                fragment.OnTrimMemory(TrimMemory.UiHidden);
             Device.Report("app", "in the background");
         }
 

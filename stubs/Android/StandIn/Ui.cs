@@ -230,7 +230,10 @@ namespace StandIn
                 "volume_down" => Keycode.VolumeDown,
                 _ => throw new ArgumentException("unknown key " + name)
             };
-            Host.Top?.Activity.OnKeyDown(code, new KeyEvent(KeyEventActions.Down, code));
+            if (code == Keycode.Back && Host.TopDialog != null)
+                Host.TopDialog.Back();
+            else
+                Host.Top?.Activity.OnKeyDown(code, new KeyEvent(KeyEventActions.Down, code));
         }
 
         /// <summary>Chooses an options menu item by id name, or "home" (the action bar's Up).</summary>

@@ -66,6 +66,10 @@ namespace SoundCheck.Tests.App
             Assert.Contains(Device.Reports, r => r.StartsWith("notification: 1: Loud noise exposure"));
             Ui.Notification(1);
             Assert.StartsWith("== SoundCheckMono.AndroidApp.MainActivity", AppRun.WaitForScreen("HearingCheckButton"));
+
+            Device.Main.Run(() => NoiseExposureAlertReceiver.SetAlarm(Host.Application));
+            Device.Main.Run(() => NoiseExposureAlertReceiver.CancelAlarm(Host.Application));
+            Assert.Empty(Host.Alarms);
             AppRun.AssertNoCrash();
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using SoundCheckMono.AndroidApp;
 using StandIn;
@@ -81,6 +82,20 @@ namespace SoundCheck.Tests.App
             Ui.Key("back");
             AppRun.WaitFor(() => Host.Activities.Count == 0, "Back on the start page to end the app");
             AppRun.AssertNoCrash();
+        }
+
+        [Fact]
+        public void PdfProviderServesTheSavedCopyButNoFileOutsideTheFilesFolder()
+        {
+            AppRun.Start();
+            var saved = Device.Main.Run(() => Host.Application.GetFileStreamPath("guide.pdf").Path);
+            File.WriteAllText(saved, "%PDF-1.4");
+            var prefs = Path.Combine(Device.PrefsDir, "UserPrefs.xml");
+            File.WriteAllText(prefs, "<map />");
+            var provider = new PdfContentProvider();
+            // OpenPdf's address for the copy that SavePdfToInternalStorage made.
+            Assert.NotNull(provider.OpenFile(Android.Net.Uri.WithAppendedPath(PdfContentProvider.CONTENT_URI, saved), "r"));
+            Assert.Null(provider.OpenFile(Android.Net.Uri.Parse(PdfContentProvider.CONTENT_URI + prefs), "r"));
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using SoundCheckMono.AndroidApp;
 using StandIn;
 using Xunit;
@@ -47,6 +48,7 @@ namespace SoundCheck.Tests.HearingCheck
 
             screen = AppRun.WaitForScreen("TestWorkflowActivity | title: Device Setup");
             Assert.Contains("progress 12/30", Line(screen, "seekBar"));
+            Assert.DoesNotContain("hearingchecks_menu_results", screen);
             Assert.False(Enabled(screen, "earbuds") || Enabled(screen, "headphlnes"));
             Ui.Seek("seekBar", 15);
             screen = Ui.Screen();
@@ -87,6 +89,11 @@ namespace SoundCheck.Tests.HearingCheck
                 Ui.Tap("hstNoButton");
             Ui.Tap("hstContinueButton");
             AppRun.WaitForScreen("title: Noise Check");
+            // As the system recreates the page: through its parameterless constructor.
+            Device.Main.Run(() => ((TestWorkflowActivity)Host.Top.Activity).SupportFragmentManager.BeginTransaction()
+                .Replace(Resource.Id.page_content, new HearingCheckNoiseLevelFragment()).Commit());
+            Device.Main.WaitIdle();
+            Assert.Single(Regex.Matches(Ui.Screen(), "hearingchecks_menu_results"));
             Ui.Menu("hearingchecks_menu_results");
             Assert.Contains("TestResultsActivity", AppRun.WaitForScreen("results_no_results"));
             AppRun.AssertNoCrash();

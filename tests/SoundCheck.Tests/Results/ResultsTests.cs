@@ -121,6 +121,9 @@ namespace SoundCheck.Tests.Results
             OpenResults(2);
 
             Ui.Tap("delete_test", 1);
+            Ui.Key("back");
+            Assert.DoesNotContain("dialog:", Ui.Screen());
+            Ui.Tap("delete_test", 1);
             Assert.Contains("dialog: \"Are you sure you would like to delete this test?\" [Yes] [No]", Ui.Screen());
             Ui.Dialog("No");
             WaitForRows(2);
@@ -132,6 +135,43 @@ namespace SoundCheck.Tests.Results
             Assert.Equal(new[] { older.GetTitleOrAutomaticTitle() }, Rows(Resource.Id.test_name));
             Assert.Null(Repo.GetTestResults(newer.Id));
             AppRun.AssertNoCrash();
+        }
+
+        [Fact]
+        public void AReusedRowDeletesOrEmailsOnlyTheTestItNowShows()
+        {
+            AppRun.Start();
+            var tests = new List<HearingScreenerResults> { Save(June), Save(March) };
+            var deleted = new List<int>();
+            var emailed = new List<int>();
+            Device.Main.Run(() =>
+            {
+                var adapter = new ResultsListAdapter(Host.Top.Activity, tests);
+                adapter.DeleteTest += (s, e) => deleted.Add(e.Id);
+                adapter.EmailTest += (s, e) => emailed.Add(e.Id);
+                // A scrolled list hands the first row's view back for the second row.
+                var row = adapter.GetView(0, null, null);
+                adapter.GetView(1, row, null);
+                row.FindViewById(Resource.Id.delete_test).PerformClick();
+                row.FindViewById(Resource.Id.email_test).PerformClick();
+            });
+            Assert.Equal(new[] { tests[1].Id }, deleted);
+            Assert.Equal(new[] { tests[1].Id }, emailed);
+        }
+
+        [Fact]
+        public void OpenEmailAddressesTheRecipient()
+        {
+            var activity = new Outside();
+            new ApplicationLayer<Outside>(activity).OpenEmail("dee@example.com");
+            Assert.Equal(new[] { "dee@example.com" }, activity.Started.GetStringArrayExtra(Android.Content.Intent.ExtraEmail));
+        }
+
+        /// <summary>An activity that keeps the intent it is asked to start.</summary>
+        class Outside : Android.App.Activity
+        {
+            public Android.Content.Intent Started;
+            public override void StartActivity(Android.Content.Intent intent) => Started = intent;
         }
 
         [Fact]

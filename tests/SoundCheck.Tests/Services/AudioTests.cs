@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using SoundCheckAudio;
@@ -43,6 +44,35 @@ namespace SoundCheck.Tests.Services
         }
 
         [Fact]
+        public void FinishedChannelCountsAsStopped()
+        {
+            var player = new FMODAudioPlayer();
+            player.Initialize();
+            var channel = player.Play(player.LoadSound(AppRun.Wav(0.5, 0.05)));
+            Thread.Sleep(200);
+
+            player.Pause(channel);
+            player.Unpause(channel);
+            player.Stop(channel);
+            Assert.Equal((false, false), StateOf(ChannelOf(player, channel)));
+        }
+
+        [Fact]
+        public void ToneSoundsForItsWholeDuration()
+        {
+            var player = new FMODAudioPlayer();
+            player.Initialize();
+            player.PlayTone(1000f, 1, 1000, 0, 0.5f, 0f);
+            var tone = (FMOD.Channel)typeof(FMODAudioPlayer).GetField("channel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(player);
+
+            Thread.Sleep(750);
+            var wave = new float[64];
+            tone.getWaveData(wave, wave.Length, 0);
+            player.stopTone();
+            Assert.True(wave.Max(x => Math.Abs(x)) > 0.5f);
+        }
+
+        [Fact]
         public void UnknownSoundOrChannelHandlesAreRefused()
         {
             var player = new FMODAudioPlayer();
@@ -65,6 +95,7 @@ namespace SoundCheck.Tests.Services
 
             meter.StartMetering();
             Assert.True(meter.IsMetering());
+            Assert.InRange(meter.GetPeakLeveldBFS(), -0.5f, 0.1f);
             Assert.InRange(meter.GetRMSLeveldBFS(), -3.5f, -2.5f);
             Device.Set("mic", AppRun.Wav(0.1));
             Thread.Sleep(200);

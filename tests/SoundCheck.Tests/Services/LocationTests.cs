@@ -56,6 +56,26 @@ namespace SoundCheck.Tests.Services
         }
 
         [Fact]
+        public void StopListeningBeforeTheClientConnectsKeepsUpdatesOff()
+        {
+            AppRun.Start();
+            var fixes = new ConcurrentQueue<(double, double)>();
+            var provider = Device.Main.Run(() =>
+            {
+                var p = new AndroidLocationProvider(Host.Top.Activity, l => fixes.Enqueue((l.Latitude, l.Longitude)), null, null);
+                p.StartListeningForUpdates();
+                p.StopListeningForUpdates();
+                return p;
+            });
+            Device.Main.WaitIdle();
+            Device.Set("location", "45.0,-93.0");
+            Thread.Sleep(500);
+            Device.Main.WaitIdle();
+            Assert.Empty(fixes);
+            Device.Main.Run(provider.DisconnectAndDispose);
+        }
+
+        [Fact]
         public void GeofenceEnteredAndExitedReachTheListenerWithItsId()
         {
             AppRun.Start(s => { s.Latitude = 45.3; s.Longitude = -93.0; });
@@ -131,6 +151,40 @@ namespace SoundCheck.Tests.Services
 
             Assert.Equal(new[] { 0 }, Device.Main.Run(() => seen.Distinct().ToArray()));
             Device.Main.Run(() => { provider.DisableActivityDetection(); provider.DisconnectAndDispose(); });
+        }
+
+        [Fact]
+        public void DisposedProviderConnectedOrConnectingSendsNoActivity()
+        {
+            AppRun.Start();
+            var seen = new List<int>();
+            var connected = Device.Main.Run(() =>
+            {
+                var listener = new ActivityDetectionListener();
+                listener.ActivityUpdated += (s, e) => seen.Add(e.DetectedActivity);
+                listener.Register();
+                return new AndroidLocationProvider(Host.Top.Activity, null, null, null);
+            });
+            Device.Main.WaitIdle();
+            // The first provider has connected; the second is disposed while still connecting.
+            Device.Main.Run(() =>
+            {
+                connected.DisconnectAndDispose();
+                new AndroidLocationProvider(Host.Top.Activity, null, null, null).DisconnectAndDispose();
+            });
+            Thread.Sleep(300);
+            Device.Main.Run(seen.Clear);
+            Thread.Sleep(6000);
+            Assert.Empty(Device.Main.Run(() => seen.ToArray()));
+        }
+
+        [Fact]
+        public void CoordinatorRaisesErrorWithGeofencingWhenPlayServicesAreMissing()
+        {
+            AppRun.Start(s => s.PlayServices = false);
+            int errors = 0;
+            Device.Main.Run(() => new GeoLocationCoordinator(Host.Top.Activity).ErrorWithGeofencing += (s, e) => errors++);
+            AppRun.WaitFor(() => errors > 0, "ErrorWithGeofencing");
         }
 
         [Fact]

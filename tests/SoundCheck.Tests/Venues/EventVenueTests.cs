@@ -73,6 +73,14 @@ namespace SoundCheck.Tests.Venues
 
         static bool Showing<T>() => Device.Main.Run(() => Host.Top?.Fragments.Any(f => f is T) == true);
 
+        /// <summary>The shown fragment of that kind pauses and resumes with its view kept, as when the user looks away briefly.</summary>
+        static void PauseAndResume<T>() where T : Fragment => Device.Main.Run(() =>
+        {
+            var fragment = Host.Top.Fragments.OfType<T>().Single();
+            fragment.OnPause();
+            fragment.OnResume();
+        });
+
         static void WaitForVenue()
         {
             Ui.Tap("NoiseCheckButton");
@@ -139,11 +147,17 @@ namespace SoundCheck.Tests.Venues
             Assert.Contains("textView3 \"Tonight details\"", screen);
             Assert.Contains("textView9 \"Tonight footer\"", screen);
             AssertEventImage();
+            PauseAndResume<StadiumHearingProtectionFragment>();
+            AssertEventImage();
 
             Ui.Key("back");
             Assert.True(Showing<NoiseCheckStadiumFragment>());
             AssertEventImage();
             AppRun.WaitForScreen("warningTextView \"" + Strings.Warning100);
+            PauseAndResume<NoiseCheckStadiumFragment>();
+            AssertEventImage();
+            Device.Set("mic", AppRun.Wav(0.1));
+            AppRun.WaitForScreen("warningTextView \"\"");
 
             Ui.Key("back");
             Assert.Contains("MainActivity", Ui.Screen());
@@ -165,6 +179,18 @@ namespace SoundCheck.Tests.Venues
                 Assert.DoesNotContain("title_textview", screen);
                 Assert.Contains("theme: SoundCheckTheme", screen);
             }
+            AppRun.AssertNoCrash();
+        });
+
+        [Fact]
+        public Task AFixAfterTheLookupRestartedOnResumeFindsTheVenueOnce() => WithEventsService(() =>
+        {
+            WaitForStore(StartAt(null, null));
+            Ui.Tap("NoiseCheckButton");
+            Ui.Key("home");
+            Ui.Return();
+            Device.Set("location", FormattableString.Invariant($"{ArenaLat},{ArenaLon}"));
+            AppRun.WaitForScreen("title_textview \"Tonight header\"");
             AppRun.AssertNoCrash();
         });
 
