@@ -221,7 +221,7 @@ namespace StandIn
             (fragment.RootView.Parent as ViewGroup)?.RemoveView(fragment.RootView);
             fragment.OnDestroyView();
             fragment.RootView = null;
-            if (_record.MenuProviders.RemoveAll(p => p.owner != null && p.owner == fragment.ViewOwner) > 0)
+            if (_record.MenuProviders.RemoveAll(p => p.owner == fragment.ViewOwner) > 0)
                 _record.InvalidateMenu();
             fragment.ViewOwner = null;
         }
