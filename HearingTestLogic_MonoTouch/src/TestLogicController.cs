@@ -221,8 +221,8 @@ namespace HearingTestLogic_MonoTouch
 			Random r = new Random ();
 			// 2 / 0.5 = 4, rounded, plus 1 gives 5; Next(1, 5) yields 1 to 4, so the gap is 0.5 to
 			// 2 seconds and its timing can't be predicted.
-			int randomMilliSecs = (int)((maxResponseTime / delayTimeResolution) + 0.5f) + 1; //round and + 1 for max value
-			float randomSecs = r.Next (1, randomMilliSecs) * 0.5f;
+			int randomStepsUpperBound = (int)((maxResponseTime / delayTimeResolution) + 0.5f) + 1; //round and + 1 for max value
+			float randomSecs = r.Next (1, randomStepsUpperBound) * delayTimeResolution;
 			// Set up the next tone/response cycle.
 			if (toneTestStatus == ToneTestStatus.NotComplete) {
 				if (touchStatus == TouchStatus.NotDetected) {
@@ -260,21 +260,21 @@ namespace HearingTestLogic_MonoTouch
 		int maxdBLevelForFrequency(float frequency) {
 			// Rounded down so the maximum stays on the 5 dB grid; for example, a table value of 83
 			// gives 80, which is then capped at 80.
-			var bestChoiceForDbl = roundDownToMulitpleOf (dbDeltaUp, dBTable.maxDBLevelForFrequency((int)frequency));
+			var bestChoiceForDbl = roundDownToMultipleOf (dbDeltaUp, dBTable.maxDBLevelForFrequency((int)frequency));
 			return Math.Min (testdBCeiling, bestChoiceForDbl);
 		}
 
 		int mindBLevelForFrequency(float frequency) {
 			// Rounded up for the same reason; for example, 17 becomes 20 and is then held at the
 			// floor of 20.
-			var bestCoiceForDbl = roundUpToMulitpleOf (dbDeltaUp, dBTable.minDBLevelForFrequency((int)frequency));
-			return Math.Max (testdBFloor, bestCoiceForDbl);
+			var bestChoiceForDbl = roundUpToMultipleOf (dbDeltaUp, dBTable.minDBLevelForFrequency((int)frequency));
+			return Math.Max (testdBFloor, bestChoiceForDbl);
 		}
 
-		int roundDownToMulitpleOf(int multiple, int value) {
+		int roundDownToMultipleOf(int multiple, int value) {
 			return value - (value % multiple);
 		}
-		int roundUpToMulitpleOf(int multiple, int value) {
+		int roundUpToMultipleOf(int multiple, int value) {
 			return ((value + (multiple - 1)) / multiple) * multiple;
 		}
 
@@ -413,11 +413,11 @@ namespace HearingTestLogic_MonoTouch
 			updateToneLabels (dBLevel, hz);
 			// Converts the test level into the value the player expects for this frequency on the
 			// chosen headset table.
-			float dbhl = dBTable.interpolateValue (dBLevel, hz);
+			float volume = dBTable.interpolateValue (dBLevel, hz);
 
 			// The audio player should know how to get the volume.
 			float pan = (side == Side.Left) ? -1 : +1;
-			AudioPlayer.PlayTone((float)hz, pulses, toneDuration, silenceDuration, dbhl, pan);
+			AudioPlayer.PlayTone((float)hz, pulses, toneDuration, silenceDuration, volume, pan);
 		}
 
 		#endregion
