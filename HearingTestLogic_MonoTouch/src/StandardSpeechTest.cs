@@ -65,11 +65,11 @@ namespace HearingTestLogic_MonoTouch
 
         private void PresentNextWord()
         {
-            var word = words[nextWordIndex];
-            var expected = word.First();
+            var row = words[nextWordIndex];
+            var expected = row.First();
             // Only the distractors go out as options; the view is given the expected word
             // separately.
-            var options = word.Skip(1).ToArray();
+            var options = row.Skip(1).ToArray();
 
             View.PresentSpeechTestWord(expected, options, nextWordIndex, words.Count);
         }
