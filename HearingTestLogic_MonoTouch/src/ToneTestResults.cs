@@ -66,24 +66,24 @@ namespace HearingTestLogic_MonoTouch
 
         public float AverageHearingLevel(Side side, FrequencyBand band)
         {
-            var levels = 0.0f;
+            var level = 0.0f;
             var hl = HearingLevels[side];
 
             switch (band)
             {
                 case FrequencyBand.Low:
                     // Throws if that frequency was never recorded for this ear.
-                    levels = hl[500];
+                    level = hl[500];
                     break;
                 case FrequencyBand.Medium:
-                    levels = (hl[1000] + hl[2000]) / 2;
+                    level = (hl[1000] + hl[2000]) / 2;
                     break;
                 case FrequencyBand.High:
-                    levels = hl[4000];
+                    level = hl[4000];
                     break;
             }
 
-            return levels;
+            return level;
         }
 		
 		public ListeningEnvironment[] GetChallengingListeningEnvironments() {
