@@ -61,7 +61,7 @@ namespace SoundCheckAudio
 		public bool isPlaying()
 		{
 			bool playing = false;
-			RESULT result = 0;
+			RESULT result = RESULT.OK;
 			
 			if (channel != null) 
 			{
@@ -101,8 +101,6 @@ namespace SoundCheckAudio
 
 		public void PlayTone(float frequency, int pulses, int toneDuration, int silenceDuration, float volume, float pan)
 		{
-			int numberOfPulses = pulses;
-
 			RESULT result;
 
 			WaveDataChunk chunk = new WaveDataChunk();
@@ -111,19 +109,19 @@ namespace SoundCheckAudio
 
 			// Counts bytes, not samples: rate * channels * 2 bytes * total seconds. At 44100 Hz, 3
 			// pulses of 200 ms with 100 ms gaps give 44100*2*0.8 = 70560.
-			uint totalSampleCount = Convert.ToUInt32((systemFreq * format.Channels * 2 * (((toneDuration)/1000.0f * numberOfPulses) + ((silenceDuration/1000.0f)* (numberOfPulses - 1)))));
+			uint totalByteCount = Convert.ToUInt32((systemFreq * format.Channels * 2 * (((toneDuration)/1000.0f * pulses) + ((silenceDuration/1000.0f)* (pulses - 1)))));
 
 			// 36 is the header and fmt bytes after the RIFF length field: 4 for WAVE, 8+16 for
 			// fmt, 8 for the data chunk header.
-			header.FileLength = totalSampleCount + 36;
+			header.FileLength = totalByteCount + 36;
 
 			//length of the whole sound data, different from decodebuffersize
-			chunk.ChunkSize = totalSampleCount;
+			chunk.ChunkSize = totalByteCount;
 			// The array holds twice the samples needed, so the second half stays silent;
 			// GenerateSamples writes only the first half.
-			chunk.AudioBuffer = new Int16[totalSampleCount];
+			chunk.AudioBuffer = new Int16[totalByteCount];
 
-			GenerateSamples (chunk, frequency, numberOfPulses, toneDuration, silenceDuration);
+			GenerateSamples (chunk, frequency, pulses, toneDuration, silenceDuration);
 
 			//This struct must be filled out otherwise the valuse in it will come out as the wrong value
 			//to FMOD.
@@ -137,8 +135,7 @@ namespace SoundCheckAudio
 
 			byte[] byteBuffer = GetBuffer(header, format, chunk);
 
-			int bufferlength = byteBuffer.Length;
-			exinfo.length = (uint)bufferlength;
+			exinfo.length = (uint)byteBuffer.Length;
 
 			// Only the last tone is tracked, so its sound is released before the next is made.
 			if (toneSound != null)
@@ -186,8 +183,6 @@ namespace SoundCheckAudio
 
 		private void GenerateSamples(WaveDataChunk waveData, float frequency, int pulses, int toneDuration, int silenceDuration)
 		{
-			float frequencyLevel = frequency;
-			int numberOfPulses = pulses;
 			int systemSampleRate = systemFreq;
 
 			// Mono samples, e.g. 200 ms at 44100 Hz gives 200*44 = 8800. The rate is truncated to
@@ -203,7 +198,7 @@ namespace SoundCheckAudio
 				samplesForRiseFall = 128;
 
 			//loop through the data one frequency pulse at a time.
-			for (uint f = 0; f < numberOfPulses; f++) 
+			for (uint f = 0; f < pulses; f++) 
 			{
 				// Each pulse starts one tone-plus-silence period after the previous one; the gaps
 				// keep the zeroes of the new array.
@@ -215,7 +210,7 @@ namespace SoundCheckAudio
 				{
 					// Phase restarts at zero for every pulse, so each pulse starts at a zero
 					// crossing.
-					waveData.AudioBuffer [startAtIndex + s] = Convert.ToInt16(Math.Sin (2 * Math.PI * s * (1.0f * frequencyLevel / systemSampleRate)) * (double)Int16.MaxValue);
+					waveData.AudioBuffer [startAtIndex + s] = Convert.ToInt16(Math.Sin (2 * Math.PI * s * (1.0f * frequency / systemSampleRate)) * (double)Int16.MaxValue);
 				}
 
 				//a loop that creates the rise and fall of an audio pulse
@@ -270,7 +265,7 @@ namespace SoundCheckAudio
 
 		private void SetSystemFrequency ()
 		{
-			SOUND_FORMAT sFormat = 0;
+			SOUND_FORMAT sFormat = SOUND_FORMAT.NONE;
 			int numChannels = 0, samplesPerChannel = 0;
 			DSP_RESAMPLER resamplerMethod = 0;
 			int bitsPerChannel = 0;
@@ -292,10 +287,8 @@ namespace SoundCheckAudio
 
 			RESULT result;
 			Sound sound = null;
-			Boolean success = false;
 
-			success = sounds.TryGetValue(soundHandle, out sound);
-			if (!success)
+			if (!sounds.TryGetValue(soundHandle, out sound))
 				throw new ArgumentException("soundHandle not found");
 
 			Channel channel = null;
@@ -315,10 +308,8 @@ namespace SoundCheckAudio
 
 			RESULT result;
 			Channel channel = null;
-			Boolean success = false;
 
-			success = channels.TryGetValue(channelHandle, out channel);
-			if (!success)
+			if (!channels.TryGetValue(channelHandle, out channel))
 				throw new ArgumentException("channelHandle not found");
 
 			bool playing = false;
@@ -333,7 +324,7 @@ namespace SoundCheckAudio
 
 		public void stopTone()
 		{
-			RESULT result = 0;
+			RESULT result = RESULT.OK;
 
 			if(channel != null)
 			{
@@ -356,10 +347,8 @@ namespace SoundCheckAudio
 
 			RESULT result;
 			Channel channel = null;
-			Boolean success = false;
 
-			success = channels.TryGetValue(channelHandle, out channel);
-			if (!success)
+			if (!channels.TryGetValue(channelHandle, out channel))
 				throw new ArgumentException("channelHandle not found");
 
 			bool playing = false;
@@ -379,10 +368,8 @@ namespace SoundCheckAudio
 
 			RESULT result;
 			Channel channel = null;
-			Boolean success = false;
 
-			success = channels.TryGetValue(channelHandle, out channel);
-			if (!success)
+			if (!channels.TryGetValue(channelHandle, out channel))
 				throw new ArgumentException("channelHandle not found");
 
 			bool paused = false;
