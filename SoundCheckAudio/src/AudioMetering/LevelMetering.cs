@@ -37,15 +37,15 @@ namespace SoundCheckAudio.AudioMetering
 		private int DefaultFrequency = 44100;
 		public bool Metering = false;
 
-		public LevelMetering(int milisecondRate, EventHandler<AudioAnalyzerEventArgs> callback)
+		public LevelMetering(int millisecondRate, EventHandler<AudioAnalyzerEventArgs> callback)
 		{
-			this.Rate = milisecondRate;
+			this.Rate = millisecondRate;
 			this.Callback = callback;
 
 			this.System = FMODSystemManager.Instance.GetFMODSystem ();
 			Init ();
 
-			Timer = new System.Timers.Timer(milisecondRate);
+			Timer = new System.Timers.Timer(millisecondRate);
 			Timer.Enabled = false;
 			this.Metering = false;
 		}	
@@ -89,12 +89,12 @@ namespace SoundCheckAudio.AudioMetering
 		public bool IsMetering()
 		{
 			RESULT result;
-			bool trueFalse = false;
+			bool recording = false;
 
-			result = this.System.isRecording (0, ref trueFalse);
+			result = this.System.isRecording (0, ref recording);
 			ERRCHECK(result);
 
-			return trueFalse;
+			return recording;
 		}
 
 		public void StartMetering()
