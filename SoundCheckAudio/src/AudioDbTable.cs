@@ -61,21 +61,17 @@ namespace SoundCheckAudio
 		{		
 			// Returns null for frequencies that are not in the table, and indexing it then throws
 			// NullReferenceException.
-			float[] decibelsForFrequency = this.decibelsForFrequency(frequency);
-			int dBLevel = (int)decibelsForFrequency[0];
-		
-			return dBLevel;
+			float[] decibels = decibelsForFrequency(frequency);
+			return (int)decibels[0];
 		}
 		/// <summary>
 		/// For a particular frequency, the maximum dBLevel that can be played as a tone from this device.
 		/// </summary>        
 		public int maxDBLevelForFrequency(int frequency)
 		{		
-			float[] decibelsForFrequency = this.decibelsForFrequency(frequency);        
+			float[] decibels = decibelsForFrequency(frequency);        
 			// The table's last entry, e.g. 94 for headphones at 2000 Hz.
-			int dBLevel = (int)decibelsForFrequency[decibelsForFrequency.Length - 1];
-
-			return dBLevel;
+			return (int)decibels[decibels.Length - 1];
 		}
 		/// <summary>
 		/// For a particular frequency, the volume level that should be set to produce a tone at a particular dBLevel.
@@ -83,9 +79,7 @@ namespace SoundCheckAudio
 		
 		public float volumeLevelForDBLevel(int dBLevel, int frequency)
 		{	
-			float expectedVolumeLevel = interpolateValue(dBLevel, frequency);        
-
-			return expectedVolumeLevel;
+			return interpolateValue(dBLevel, frequency);
 		}
 
 		private bool isValidDBLevel(int dBLevel, int frequency)
@@ -99,7 +93,7 @@ namespace SoundCheckAudio
 		private float[] decibelsForFrequency(int frequency)
 		{
 			float[] outValue = null;
-			bool found = frequencyTable.TryGetValue(frequency, out outValue);
+			frequencyTable.TryGetValue(frequency, out outValue);
 			
 			return outValue;
 		}
