@@ -84,7 +84,7 @@ namespace SoundCheckMono.AndroidApp
         void EnterToneTestState(HearingTestLogic_MonoTouch.ListeningType listeningType)
         {            
             Intent intent = new Intent(Activity, typeof(TestActivity));
-            intent.PutExtra("listeningtypekey", (int)listeningType);
+            intent.PutExtra(Utils.ListeningTypeKey, (int)listeningType);
             StartActivity(intent);
             // Finishing the host activity means Back from the tone test does not come back to this
             // setup screen.

@@ -15,7 +15,7 @@ namespace SoundCheckMono.AndroidApp
         public override void OnReceive(Context context, Intent intent)
         {
             Intent resultActivityIntent = new Intent(Application.Context, typeof(MainActivity));
-            resultActivityIntent.PutExtra("gotoresultstab", true);
+            resultActivityIntent.PutExtra(Utils.ResultsTabKey, true);
             resultActivityIntent.SetFlags(ActivityFlags.ClearTop);
 
             PendingIntent pendingIntent = PendingIntent.GetActivity(Application.Context, 0, resultActivityIntent,

@@ -62,7 +62,7 @@ namespace SoundCheckMono.AndroidApp
         private void GoBack()
         {
             Intent intent = new Intent(Application.Context, typeof(Activities.NoiseCheckActivity));
-            intent.PutExtra("com.zenrovio.soundcheck.noisecheck.nocheck", true);
+            intent.PutExtra(Activities.NoiseCheckActivity.ACTION_NOCHECKLOCATION, true);
             // SetFlags replaces any flags already set, leaving ClearTop as the only flag.
             intent.SetFlags(ActivityFlags.ClearTop);
             StartActivity(intent);

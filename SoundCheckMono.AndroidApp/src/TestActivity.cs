@@ -70,7 +70,7 @@ namespace SoundCheckMono.AndroidApp
 			_TestLogicController.testComplete += new EventHandler (EndOfTest);
 
 			if (Intent.Extras != null) {
-				var type = (ListeningType)Intent.Extras.GetInt ("listeningtypekey", 0);
+				var type = (ListeningType)Intent.Extras.GetInt (Utils.ListeningTypeKey, 0);
 				_TestLogicController.setupListeningDeviceType (type);
 			}
 
@@ -312,7 +312,7 @@ namespace SoundCheckMono.AndroidApp
 
 				goToTestResultsActivityIntent.SetFlags (ActivityFlags.ClearTop);
 				if (test != null) {
-					goToTestResultsActivityIntent.PutExtra ("resultidkey", test.Id);
+					goToTestResultsActivityIntent.PutExtra (Utils.ResultsIdKey, test.Id);
 				}
 
 				StartActivity (goToTestResultsActivityIntent);

@@ -44,7 +44,7 @@ namespace SoundCheckMono.AndroidApp
             if (Intent != null)
             {
                 // An id of 0 or below means no result was requested, and the list stays showing.
-                int testId = Intent.GetIntExtra("resultidkey", 0);
+                int testId = Intent.GetIntExtra(Utils.ResultsIdKey, 0);
                 if (testId > 0)
                 {
                     _testId = testId;
@@ -318,7 +318,7 @@ namespace SoundCheckMono.AndroidApp
         private void GoBack()
         {
             Intent intent = new Intent(Application.Context, typeof(MainActivity));
-            intent.PutExtra("gotoresultstab", true);
+            intent.PutExtra(Utils.ResultsTabKey, true);
             // ClearTop brings back an existing MainActivity, clearing the activities above it,
             // instead of stacking a new one.
             intent.AddFlags(ActivityFlags.ClearTop);

@@ -33,9 +33,9 @@ namespace SoundCheckMono.AndroidApp
 			SupportActionBar.SetDisplayShowTitleEnabled (false);
 
 			if (Intent.Extras != null) {
-				_Url = Intent.Extras.GetString ("urlkey", string.Empty);
-				ShowActionItems = Intent.Extras.GetBoolean("showactionitemskey",true);
-				if (Intent.Extras.GetBoolean ("assetkey", false)) {
+				_Url = Intent.Extras.GetString (Utils.UrlKey, string.Empty);
+				ShowActionItems = Intent.Extras.GetBoolean(Utils.ShowActionItemsKey,true);
+				if (Intent.Extras.GetBoolean (Utils.IsAssetKey, false)) {
 					if (!ShowActionItems) {
 						_Webview.SetBackgroundColor (Color.Argb(1, 0, 0, 0));
 						_Webview.SetBackgroundResource (Resource.Drawable.black_rounded_box);
@@ -126,7 +126,7 @@ namespace SoundCheckMono.AndroidApp
 		protected override void OnSaveInstanceState(Bundle outState)
 		{
 			base.OnSaveInstanceState(outState);
-			outState.PutString("urlkey",_Url);
+			outState.PutString(Utils.UrlKey,_Url);
 		}
 
 	    public override bool OnKeyDown(Keycode keyCode, KeyEvent e)
