@@ -15,7 +15,7 @@ namespace SoundCheckMono.AndroidApp
 			var dialog = new CustomProgressDialog(context);
 			dialog.SetTitle(message);
 			dialog.SetCancelable(false);
-			dialog.AddContentView(new ProgressBar(context), new ViewGroup.LayoutParams(-2, -2));
+			dialog.AddContentView(new ProgressBar(context), new ViewGroup.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent));
 			dialog.Show();
 			return dialog;
 		}

@@ -113,8 +113,8 @@ namespace SoundCheckMono.AndroidApp
                 return true;
             }
 
-            // This numeric id is consumed without any action.
-            if (item.ItemId == 16908332)
+            // The Up (home) item is consumed without any action.
+            if (item.ItemId == Android.Resource.Id.Home)
                 return true;
 
             return base.OnOptionsItemSelected(item);
