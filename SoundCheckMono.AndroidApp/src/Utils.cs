@@ -119,7 +119,7 @@ namespace SoundCheckMono.AndroidApp
         public static string GetStringResource(Context context, int resourceid)
         {
             // Resource text may contain HTML markup, and it is flattened to plain text here.
-            return ((Java.Lang.ICharSequence)Android.Text.Html.FromHtml(context.Resources.GetString(resourceid))).ToString();
+            return Android.Text.Html.FromHtml(context.Resources.GetString(resourceid)).ToString();
         }
 
         // Network interaction functions

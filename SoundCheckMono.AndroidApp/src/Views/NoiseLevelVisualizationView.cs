@@ -157,7 +157,7 @@ namespace SoundCheckMono.AndroidApp.Views
         private void StartRotationAnimation()
         {
             DisposeRotationAnimation();
-            var rotationView = (FrameLayout)FindViewById<FrameLayout>(Resource.Id.flRotatingLayout);
+            var rotationView = FindViewById<FrameLayout>(Resource.Id.flRotatingLayout);
             // One full counter-clockwise turn about the centre every 10 s, repeated forever (-1)
             // at constant speed.
             _rotationAnimation = new RotateAnimation(0f, -360f, Dimension.RelativeToSelf, 0.5f, Dimension.RelativeToSelf, 0.5f);
@@ -453,10 +453,10 @@ namespace SoundCheckMono.AndroidApp.Views
             var width = _gradientImage.Width - 5;
             // Example: level 75 on a bar 705 px wide gives (35 / 70) * 700 = 350 px.
             float topImagePosition = ((float)(level - PeakMeterMinValue) / PeakMeterValuesWidth) * width;
-            RelativeLayout.LayoutParams tvLayoutParamsTop = new RelativeLayout.LayoutParams((int)ViewGroup.LayoutParams.WrapContent,
-                                                                                            (int)ViewGroup.LayoutParams.WrapContent);
-            RelativeLayout.LayoutParams ivLayoutParamsTop = new RelativeLayout.LayoutParams((int)ViewGroup.LayoutParams.WrapContent,
-                                                                                            (int)ViewGroup.LayoutParams.WrapContent);
+            RelativeLayout.LayoutParams tvLayoutParamsTop = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent,
+                                                                                            ViewGroup.LayoutParams.WrapContent);
+            RelativeLayout.LayoutParams ivLayoutParamsTop = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent,
+                                                                                            ViewGroup.LayoutParams.WrapContent);
 
             //Bottom anchored to the top text, inside edge to top image
             if (level == PeakMeterMinValue) //Minimum value, anchor left
