@@ -38,11 +38,11 @@ namespace SoundCheckMono.AndroidApp {
 
         private void InitView()
         {
-            var _HearingCheckBtn = _Rootview.FindViewById<Button>(Resource.Id.HearingCheckButton);
-            _HearingCheckBtn.Click += HandleStartHearingTestButtonClicked;
+            var hearingCheckButton = _Rootview.FindViewById<Button>(Resource.Id.HearingCheckButton);
+            hearingCheckButton.Click += HandleStartHearingTestButtonClicked;
             
-            var _NoisCheckBtn = _Rootview.FindViewById<Button>(Resource.Id.NoiseCheckButton);
-            _NoisCheckBtn.Click += HandleStartNoiseCheckButtonClicked;
+            var noiseCheckButton = _Rootview.FindViewById<Button>(Resource.Id.NoiseCheckButton);
+            noiseCheckButton.Click += HandleStartNoiseCheckButtonClicked;
 
             var infoButton = _Rootview.FindViewById<ImageButton>(Resource.Id.btnInfo);
             infoButton.Click += HandleInfoButtonClicked;

@@ -297,9 +297,9 @@ namespace SoundCheckMono.AndroidApp
 			FrameTimer.Dispose ();
 			if (goToStart) 
 			{
-				Intent goToTestActivityIntent = new Intent (this, typeof(MainActivity));
-				goToTestActivityIntent.SetFlags (ActivityFlags.ClearTop);
-				StartActivity (goToTestActivityIntent);
+				Intent goToMainActivityIntent = new Intent (this, typeof(MainActivity));
+				goToMainActivityIntent.SetFlags (ActivityFlags.ClearTop);
+				StartActivity (goToMainActivityIntent);
 
 				Finish ();
 			} else {

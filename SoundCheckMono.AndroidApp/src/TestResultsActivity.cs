@@ -209,11 +209,11 @@ namespace SoundCheckMono.AndroidApp
 
             // Every occurrence of the placeholder is replaced; the pattern holds no regex
             // metacharacters, so it matches literally.
-            string _emailPDf = Regex.Replace(_htmlString, "jsondatahere", _model);
+            string emailHtml = Regex.Replace(_htmlString, "jsondatahere", _model);
 
             // The asset base URL lets relative scripts and styles in email.html resolve against
             // the app assets.
-            webview.LoadDataWithBaseURL("file:///android_asset/", _emailPDf, "text/html", "utf-8", null);
+            webview.LoadDataWithBaseURL("file:///android_asset/", emailHtml, "text/html", "utf-8", null);
         }
 
         /// <summary>
@@ -230,9 +230,9 @@ namespace SoundCheckMono.AndroidApp
                     Body = $"Attached are the results of my hearing screener test from SoundCheck by Zenrovio Hearing Technologies.  Screening performed on {_testDate}.",
                 };
 
-                string fileNName = "SoundCheckResult.html";
+                string fileName = "SoundCheckResult.html";
                 string folder = FileSystem.CacheDirectory;
-                string sourcePath = Path.Combine(folder, fileNName);
+                string sourcePath = Path.Combine(folder, fileName);
                 // The same cache file name is reused, so each send overwrites the previous
                 // attachment.
                 File.WriteAllText(sourcePath, content);

@@ -142,9 +142,9 @@ namespace SoundCheckMono.AndroidApp
 
 		private void GoBack()
 		{
-			Intent goToTestActivityIntent = new Intent (this, typeof(MainActivity));
-			goToTestActivityIntent.SetFlags (ActivityFlags.ClearTop);
-			StartActivity (goToTestActivityIntent);
+			Intent goToMainActivityIntent = new Intent (this, typeof(MainActivity));
+			goToMainActivityIntent.SetFlags (ActivityFlags.ClearTop);
+			StartActivity (goToMainActivityIntent);
 
 			Finish ();
 		}
