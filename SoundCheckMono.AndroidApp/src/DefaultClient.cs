@@ -13,10 +13,10 @@ namespace SoundCheckMono.AndroidApp
 		Action _RefreshMenuItems;
 		Action<string> _OverrideUrlCallback;
 
-		public DefaultClient (Action refreshItems, Action<string> overurlCallback)
+		public DefaultClient (Action refreshItems, Action<string> overrideUrlCallback)
 		{
 			_RefreshMenuItems = refreshItems;
-			_OverrideUrlCallback = overurlCallback;
+			_OverrideUrlCallback = overrideUrlCallback;
 		}
 
 		public override void OnPageFinished (WebView view, string url)

@@ -52,7 +52,7 @@ namespace SoundCheckMono.AndroidApp
                 ((BitmapDrawable)drawable).Bitmap.Recycle();
             }
         }
-        public static void RecyleAnimationDrawable(this ImageView image)
+        public static void RecycleAnimationDrawable(this ImageView image)
         {
             // The cast throws if the image's drawable is not an AnimationDrawable.
             var frame = (AnimationDrawable)image.Drawable;

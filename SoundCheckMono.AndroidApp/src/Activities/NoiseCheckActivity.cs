@@ -323,7 +323,7 @@ namespace SoundCheckMono.AndroidApp.Activities
             set { Utils.GetGlobalApplication(this).NoiseExposure = value; }
         }
 
-        public IGeoRegionDetectionService GetGeoSerivce()
+        public IGeoRegionDetectionService GetGeoService()
         {
             return _geoService;
         }
