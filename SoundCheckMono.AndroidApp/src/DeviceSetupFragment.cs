@@ -23,7 +23,7 @@ namespace SoundCheckMono.AndroidApp
         private Button _Continue;
         private SeekBar _Seekbar;
         private AudioManager _AudioManager;
-        private ImageView _seekbackBack;
+        private ImageView _seekbarBackground;
         private ImageButton _Headphones;
         private ImageButton _Earbuds;
         private TextView _Text;
@@ -64,7 +64,7 @@ namespace SoundCheckMono.AndroidApp
             _Continue = _Rootview.FindViewById<Button>(Resource.Id.continueBtn);
             
             _Text = _Rootview.FindViewById<TextView>(Resource.Id.textView1);
-            _seekbackBack = _Rootview.FindViewById<ImageView>(Resource.Id.seekbarBackgroundImage);
+            _seekbarBackground = _Rootview.FindViewById<ImageView>(Resource.Id.seekbarBackgroundImage);
             // Must run before the slider's Max and Progress are set, because it fills MaxVolume
             // and CurrentVolume and gets the AudioManager.
             SetMinMaxVolume();
@@ -141,7 +141,7 @@ namespace SoundCheckMono.AndroidApp
                 _Earbuds.Enabled = true;
                 _Headphones.Alpha = 1;
                 _Earbuds.Alpha = 1;
-                _seekbackBack.Alpha = 1;
+                _seekbarBackground.Alpha = 1;
             }
             else
             {
@@ -150,7 +150,7 @@ namespace SoundCheckMono.AndroidApp
                 _Earbuds.Enabled = false;
                 _Headphones.Alpha = .3f;
                 _Earbuds.Alpha = .3f;
-                _seekbackBack.Alpha = .3f;
+                _seekbarBackground.Alpha = .3f;
             }
             // Both conditions must hold before Continue is enabled; the text shown tells the user
             // which one is still missing.

@@ -221,14 +221,14 @@ namespace SoundCheckMono.AndroidApp
                 _context = context;
             }
 
-            public void OnCreateMenu(IMenu p0, MenuInflater p1)
+            public void OnCreateMenu(IMenu menu, MenuInflater menuInflater)
             {
-                p1.Inflate(Resource.Menu.noiseandhearingchecks_actions, p0);
+                menuInflater.Inflate(Resource.Menu.noiseandhearingchecks_actions, menu);
             }
 
-            public bool OnMenuItemSelected(IMenuItem p0)
+            public bool OnMenuItemSelected(IMenuItem menuItem)
             {
-                if (p0.ItemId == Resource.Id.hearingchecks_menu_results)
+                if (menuItem.ItemId == Resource.Id.hearingchecks_menu_results)
                 {
                     _context.StartActivity(typeof(TestResultsActivity));
                     return true;

@@ -1,10 +1,10 @@
 namespace SoundCheckMono.AndroidApp
 {
     /// <summary>
-    /// A host that sends the results of a test, identified by a string id.
+    /// A host that emails the rendered results of a test.
     /// </summary>
     public interface ITestResultParentEmail
     {
-        void EmailTestSend(string testId);
+        void EmailTestSend(string content);
     }
 }
