@@ -257,9 +257,9 @@ namespace SoundCheckMono.AndroidApp.Activities
 
             var locationManager = (LocationManager)Application.Context.GetSystemService (Context.LocationService);
 
-            var geoInitialized = locationManager.IsProviderEnabled ("gps");
+            var gpsEnabled = locationManager.IsProviderEnabled (LocationManager.GpsProvider);
 
-            if (!geoInitialized)
+            if (!gpsEnabled)
             {
                 if (!Utils.GetGlobalApplication(this).PromptedForEnvironmentLocation)
                 {
