@@ -201,15 +201,15 @@ namespace SoundCheckMono.AndroidApp
                     SupportActionBar.SetDisplayHomeAsUpEnabled(true);
                     SupportActionBar.SetDisplayShowHomeEnabled(false);
                     SupportActionBar.SetDisplayUseLogoEnabled(false);
-                    StadiumActionBar ac = new StadiumActionBar(this);
+                    StadiumActionBar stadiumActionBar = new StadiumActionBar(this);
 
-                    ac.Init(currentEvent.Header);
+                    stadiumActionBar.Init(currentEvent.Header);
 
                     // Replaces the display options set above, showing only the custom
                     // StadiumActionBar view and the up arrow.
                     SupportActionBar.DisplayOptions = (int)(ActionBarDisplayOptions.ShowCustom | ActionBarDisplayOptions.HomeAsUp);
 
-                    SupportActionBar.SetCustomView(ac, new AndroidX.AppCompat.App.ActionBar.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent));
+                    SupportActionBar.SetCustomView(stadiumActionBar, new AndroidX.AppCompat.App.ActionBar.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent));
 
                     var tx = FragmentManager.BeginTransaction();
 
