@@ -319,11 +319,11 @@ namespace SoundCheckMono.AndroidApp
 
         public void OpenWebPage(String url, bool showActionItems = true, bool isAsset = false)
         {
-            var hearingFaqIntent = new Intent(_Context, typeof(WebviewActivity));
-            hearingFaqIntent.PutExtra(Utils.UrlKey, url);
-            hearingFaqIntent.PutExtra(Utils.IsAssetKey, isAsset);
-            hearingFaqIntent.PutExtra(Utils.ShowActionItemsKey, showActionItems);
-            _Context.StartActivity(hearingFaqIntent);
+            var webPageIntent = new Intent(_Context, typeof(WebviewActivity));
+            webPageIntent.PutExtra(Utils.UrlKey, url);
+            webPageIntent.PutExtra(Utils.IsAssetKey, isAsset);
+            webPageIntent.PutExtra(Utils.ShowActionItemsKey, showActionItems);
+            _Context.StartActivity(webPageIntent);
         }
 
         public bool IsExternalAvailable()
