@@ -47,10 +47,10 @@ namespace SoundCheckMono.Common.Android
 			}
 		}
 
-		public static string GetStringForKey (string value)
+		public static string GetStringForKey (string key)
 		{
 			// A missing key gives an empty string rather than null.
-			return GetSharedPrefs ().GetString (value, string.Empty);
+			return GetSharedPrefs ().GetString (key, string.Empty);
 		}
 
 		private static ISharedPreferences GetSharedPrefs ()
