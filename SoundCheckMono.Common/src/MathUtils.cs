@@ -67,16 +67,14 @@ namespace SoundCheckMono.Common
 
 			// The inverse curve is rebuilt on every call, so hold onto it when converting many
 			// values.
-			var dbsplValue = CalculateYForX(dbfs, curveInverse);
-
-			return dbsplValue;
+			return CalculateYForX(dbfs, curveInverse);
 		}
 
 		/// <summary>
 		/// Converts dB SPL to dBFS via db HL (given a curve describing the relation).
 		/// </summary>
-		public static double DbsplToDbfs(double dpspl,  Curve curve) {
-			return CalculateYForX(dpspl, curve);
+		public static double DbsplToDbfs(double dbspl,  Curve curve) {
+			return CalculateYForX(dbspl, curve);
 		}
 
 		/// <summary>
