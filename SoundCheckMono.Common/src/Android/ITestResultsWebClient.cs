@@ -7,9 +7,9 @@ namespace SoundCheckMono.Common.Android
 	public interface ITestResultsWebClient
 	{
 		/// <summary>
-		/// Posts json to baseUrl plus add and returns the session cookies.
+		/// Posts json to baseUrl plus path and returns the session cookies.
 		/// </summary>
-		IEnumerable<Cookie> UploadJson (string baseUrl, string add, string json, Context context); 
+		IEnumerable<Cookie> UploadJson (string baseUrl, string path, string json, Context context); 
 		
 		bool HasCookie ();
 	}

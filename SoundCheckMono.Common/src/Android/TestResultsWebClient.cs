@@ -21,9 +21,9 @@ namespace SoundCheckMono.Common.Android
 		/// Cookies are kept in one container for the life of this client and are sent with later
 		/// requests. Redirects are not followed.
 		/// </summary>
-		public IEnumerable<Cookie> UploadJson (string baseUrl, string add, string json, Context context)
+		public IEnumerable<Cookie> UploadJson (string baseUrl, string path, string json, Context context)
 		{
-			var request = (HttpWebRequest)WebRequest.Create (baseUrl + add);
+			var request = (HttpWebRequest)WebRequest.Create (baseUrl + path);
 
 			request.ContentType = "application/json; charset=\"utf-8\"";
 			request.ContentLength = Encoding.UTF8.GetByteCount (json);
@@ -45,11 +45,11 @@ namespace SoundCheckMono.Common.Android
 				// errors are logged and rethrown.
 				var returnCookies = _cookies.GetCookies(new Uri(baseUrl));
 				if (returnCookies != null) {
-					var testList = new List<Cookie>();
+					var cookieList = new List<Cookie>();
 					foreach(var cookie in returnCookies) {
-						testList.Add((Cookie)cookie);
+						cookieList.Add((Cookie)cookie);
 					}
-					return testList;
+					return cookieList;
 				}
 				return new List<Cookie>();
 			} catch (WebException ex) {
