@@ -37,10 +37,10 @@ namespace SoundCheckMono.Common {
 	}
 	
 	public partial class CircularGeoRegionEnteredEventArgs : CircularGeoRegionEventArgs {
-		public CircularGeoRegionEnteredEventArgs(string region) : base(region) { }
+		public CircularGeoRegionEnteredEventArgs(string regionId) : base(regionId) { }
 	}
 	
 	public partial class CircularGeoRegionExitedEventArgs : CircularGeoRegionEventArgs {
-		public CircularGeoRegionExitedEventArgs(string region) : base(region) { }		
+		public CircularGeoRegionExitedEventArgs(string regionId) : base(regionId) { }		
 	}
 }
