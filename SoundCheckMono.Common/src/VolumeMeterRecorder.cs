@@ -8,7 +8,7 @@ namespace SoundCheckMono.Common
 	{			
 		private MediaRecorder _recorder;
 		private MicInputDbTable _dbConverter;
-		private bool _isPlaying;
+		private bool _isRecording;
 
 		public VolumeMeterRecorder ()
 		{
@@ -20,7 +20,7 @@ namespace SoundCheckMono.Common
 			if (_recorder == null) {
 				_recorder = new MediaRecorder ();
 				_dbConverter = new MicInputDbTable ();
-				_isPlaying = false;
+				_isRecording = false;
 			}
 		}
 		
@@ -31,7 +31,7 @@ namespace SoundCheckMono.Common
 		/// </summary>
 		public void Start () 
 		{		
-			if (_isPlaying) {
+			if (_isRecording) {
 				return;
 			}
 			Init ();
@@ -42,7 +42,7 @@ namespace SoundCheckMono.Common
 			_recorder.Prepare ();
 			try {
 				_recorder.Start ();
-				_isPlaying = true;
+				_isRecording = true;
 			} catch (Java.Lang.IllegalStateException e) {
 				e.PrintStackTrace ();
 				_recorder.Release ();
@@ -52,10 +52,10 @@ namespace SoundCheckMono.Common
 		
 		public void Stop () 
 		{
-			if (_isPlaying) {
+			if (_isRecording) {
 				_recorder.Stop ();
 			}
-			_isPlaying = false;
+			_isRecording = false;
 		}
 		
 		/// <summary>
@@ -79,7 +79,7 @@ namespace SoundCheckMono.Common
 		public void Dispose () 
 		{
 			if (_recorder != null) {
-				if (_isPlaying) {
+				if (_isRecording) {
 					Stop ();
 				}
 				_recorder.Release ();
