@@ -41,7 +41,7 @@ namespace Zenrovio.Location.Android
 					ErrorUpdated,
 					null,
 					RegistrationSucceeded,
-					UngregisterSucceeded
+					UnregistrationSucceeded
 				);
 			}
 		}
@@ -56,7 +56,7 @@ namespace Zenrovio.Location.Android
 
 		}
 
-		void UngregisterSucceeded(string[] obj)
+		void UnregistrationSucceeded(string[] obj)
 		{
 		}
 			
