@@ -14,7 +14,7 @@ namespace Zenrovio.Location.Android
 	public static class AndroidGeofenceHelpers
 	{
 		public const int RADIUS = 300;
-		static double _eQuatorialEarthRadius = 6378.1370D;
+		static double _equatorialEarthRadius = 6378.1370D;
 		static double _d2r = Math.PI / 180D;
 			
 		public static IGeofence CreateRegion(double lat, double lon, string id)
@@ -37,11 +37,11 @@ namespace Zenrovio.Location.Android
 			return PendingIntent.GetService(Application.Context, 0, intent, PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Mutable);
 		}
 
-		public static bool IsCoordinateInsideRegion(global::Android.Locations.Location fence, ICircularGeoRegion location)
+		public static bool IsCoordinateInsideRegion(global::Android.Locations.Location location, ICircularGeoRegion region)
 		{
 			// Distance is truncated to whole meters before comparing, so 300.9 m still counts as
 			// inside a 300 m region.
-			return DistanceBetweenCoordsInMeters(fence.Latitude, fence.Longitude, location.Latitude, location.Longitude) <= location.RadiusInMeters;
+			return DistanceBetweenCoordsInMeters(location.Latitude, location.Longitude, region.Latitude, region.Longitude) <= region.RadiusInMeters;
 		}
 			
 		static int MetersToFeet(double Meters)
@@ -71,8 +71,7 @@ namespace Zenrovio.Location.Android
 			// is about 111.3 km.
 			var a = Math.Pow(Math.Sin(dlat / 2D), 2D) + Math.Cos(lat1 * _d2r) * Math.Cos(lat2 * _d2r) * Math.Pow(Math.Sin(dlong / 2D), 2D);
 			var c = 2D * Math.Atan2( Math.Sqrt(a), Math.Sqrt(1D - a) );
-			var d = _eQuatorialEarthRadius * c;
-			return d;
+			return _equatorialEarthRadius * c;
 		}
 	}
 }
