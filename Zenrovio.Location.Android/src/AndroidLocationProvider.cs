@@ -42,17 +42,17 @@ namespace Zenrovio.Location.Android
 		List<IGeofence> _pendingGeofenceToAdd;
 		List<string> _pendingGeofenceToRemove;
 		bool _pendingRemoveAll;
-		bool _pendingConnection;
+		bool _pendingStartListening;
 
 		const int ConnectionFailureResolutionRequest = 9000;
 
-		public AndroidLocationProvider(Context context, Action<global::Android.Locations.Location> positionUpdated, Action<AndroidLocationError>  errorCallback, int? timeoutInSeconds, Action<string[]> geofenceRegistrationSucceeded = null, Action<string[]> geofenceUnregisterSucceeded = null)
+		public AndroidLocationProvider(Context context, Action<global::Android.Locations.Location> positionUpdated, Action<AndroidLocationError>  errorCallback, int? timeoutInSeconds, Action<string[]> geofenceRegistrationSucceeded = null, Action<string[]> geofenceUnregistrationSucceeded = null)
 		{
 			_context = context;
 			_positionUpdated = positionUpdated;
 			_errorCallback = errorCallback;
 			_geofenceRegistrationSucceeded = geofenceRegistrationSucceeded;
-			_geofenceUnregistrationSucceeded = geofenceUnregisterSucceeded;
+			_geofenceUnregistrationSucceeded = geofenceUnregistrationSucceeded;
 			_timeout = timeoutInSeconds;
 			_listening = false;
 
@@ -89,7 +89,7 @@ namespace Zenrovio.Location.Android
 		{
 			// Set on every call, even when already listening. OnConnected clears it and calls this
 			// method again.
-			_pendingConnection = true;
+			_pendingStartListening = true;
 
 			if (_listening)
 			{
@@ -106,7 +106,7 @@ namespace Zenrovio.Location.Android
 				_locationRequest.SetFastestInterval(200);
 				_locationRequest.SetInterval(200);
 				LocationServices.FusedLocationApi.RequestLocationUpdates(_locationClient, _locationRequest, this);
-				StartTimerIfNeccesary();
+				StartTimerIfNecessary();
 				return;
 			}
 
@@ -121,13 +121,13 @@ namespace Zenrovio.Location.Android
 		public void StopListeningForUpdates()
 		{
 			// A stop before the client connects cancels the start that OnConnected would replay.
-			_pendingConnection = false;
+			_pendingStartListening = false;
 			if (_listening)
 			{
 				// Guarded by _listening, so repeated stops do not call RemoveLocationUpdates
 				// again.
 				LocationServices.FusedLocationApi.RemoveLocationUpdates(_locationClient, this);
-				StopTimerIfNeccesary();
+				StopTimerIfNecessary();
 				_listening = false;
 			}
 		}
@@ -178,19 +178,19 @@ namespace Zenrovio.Location.Android
 		/// A null fix restarts the timeout and a real fix stops it, so TimedOut means no usable fix
 		/// arrived for a whole interval.
 		/// </summary>
-		public void OnLocationChanged(global::Android.Locations.Location p0)
+		public void OnLocationChanged(global::Android.Locations.Location location)
 		{
-			if (p0 == null)
+			if (location == null)
 			{
-				StartTimerIfNeccesary();
+				StartTimerIfNecessary();
 			}
 			else
 			{
-				StopTimerIfNeccesary();
+				StopTimerIfNecessary();
 			}
 			if (_positionUpdated != null)
 			{
-				_positionUpdated.Invoke(p0);
+				_positionUpdated.Invoke(location);
 			}
 		}
 
@@ -200,7 +200,7 @@ namespace Zenrovio.Location.Android
 		/// <summary>
 		/// Any cached last location is delivered first, before live updates start.
 		/// </summary>
-		public void OnConnected(Bundle p0)
+		public void OnConnected(Bundle connectionHint)
 		{
 			if (_positionUpdated != null && _locationClient != null && _locationClient.IsConnected)
 			{
@@ -219,9 +219,9 @@ namespace Zenrovio.Location.Android
 
 			EnableActivityDetection();
 
-			if (_pendingConnection)
+			if (_pendingStartListening)
 			{
-				_pendingConnection = false;
+				_pendingStartListening = false;
 				StartListeningForUpdates();
 			}
 
@@ -281,15 +281,15 @@ namespace Zenrovio.Location.Android
 		#endregion
 
 		#region IOnConnectionFailedListener implementation
-		public void OnConnectionFailed(global::Android.Gms.Common.ConnectionResult p0)
+		public void OnConnectionFailed(global::Android.Gms.Common.ConnectionResult result)
 		{
 			// Only an Activity can host the resolution flow. Service or application contexts fall
 			// through to CannotConnectToGooglePlayServices.
-			if (p0.HasResolution && _context is Activity)
+			if (result.HasResolution && _context is Activity)
 			{
 				try
 				{
-					p0.StartResolutionForResult((Activity)_context, ConnectionFailureResolutionRequest);
+					result.StartResolutionForResult((Activity)_context, ConnectionFailureResolutionRequest);
 					_errorCallback.Invoke(AndroidLocationError.MustDownloadGooglePlayServices);
 				}
 				catch (IntentSender.SendIntentException e)
@@ -305,7 +305,7 @@ namespace Zenrovio.Location.Android
 		}
 		#endregion
 
-		void StartTimerIfNeccesary(bool restart = true)
+		void StartTimerIfNecessary(bool restart = true)
 		{
 			if (_timer != null)
 			{
@@ -320,7 +320,7 @@ namespace Zenrovio.Location.Android
 			}
 		}
 
-		void StopTimerIfNeccesary()
+		void StopTimerIfNecessary()
 		{
 			if (_timer != null)
 			{
@@ -334,28 +334,28 @@ namespace Zenrovio.Location.Android
 		/// On success the confirmed IDs leave the queue. On failure they stay queued and go out
 		/// again with the next add or connection.
 		/// </summary>
-		public void OnAddGeofencesResult(int p0, string[] p1)
+		public void OnAddGeofencesResult(int statusCode, string[] geofenceRequestIds)
 		{
-			if (p0 == (int)GeofenceStatusCodes.Success)
+			if (statusCode == (int)GeofenceStatusCodes.Success)
 			{
 				lock (_addLock)
 				{				
-					foreach (var id in p1)
+					foreach (var id in geofenceRequestIds)
 					{
 						_pendingGeofenceToAdd.RemoveAll(x => x.RequestId == id);
 					}
 				}
 
-				InvokeRegistrationSuccess(p1);
+				InvokeRegistrationSuccess(geofenceRequestIds);
 				return;
 			}
 
 			InvokeError(AndroidLocationError.CouldNotAddGeofence);
 		}
 
-		public void OnRemoveGeofencesByPendingIntentResult(int p0, PendingIntent p1)
+		public void OnRemoveGeofencesByPendingIntentResult(int statusCode, PendingIntent pendingIntent)
 		{
-			if (p0 != (int)GeofenceStatusCodes.Success)
+			if (statusCode != (int)GeofenceStatusCodes.Success)
 			{
 				InvokeError(AndroidLocationError.CouldNotRemoveGeofence);
 				return;
@@ -370,9 +370,9 @@ namespace Zenrovio.Location.Android
 			}
 		}
 
-		public void OnRemoveGeofencesByRequestIdsResult(int p0, string[] p1)
+		public void OnRemoveGeofencesByRequestIdsResult(int statusCode, string[] geofenceRequestIds)
 		{
-			if (p0 != (int)GeofenceStatusCodes.Success)
+			if (statusCode != (int)GeofenceStatusCodes.Success)
 			{
 				InvokeError(AndroidLocationError.CouldNotRemoveGeofence);
 				return;
@@ -380,12 +380,12 @@ namespace Zenrovio.Location.Android
 
 			lock (_removeLock)
 			{
-				foreach (var id in p1)
+				foreach (var id in geofenceRequestIds)
 				{
 					_pendingGeofenceToRemove.RemoveAll(x => x == id);
 				}
 
-				InvokeUnregistrationSuccess(p1);
+				InvokeUnregistrationSuccess(geofenceRequestIds);
 			}
 		}
 
