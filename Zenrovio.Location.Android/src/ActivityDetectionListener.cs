@@ -35,18 +35,15 @@ namespace Zenrovio.Location.Android
 			}
 		}
 
-		// Context.RECEIVER_NOT_EXPORTED, available from API level 33.
-		const ReceiverFlags ReceiverNotExported = (ReceiverFlags)0x4;
-
 		/// <summary>
 		/// Uses the application context, so the registration is not tied to one activity. From API
 		/// 33 it is not exported, so only in-app broadcasts arrive.
 		/// </summary>
 		public void Register()
 		{				
-			if (Build.VERSION.SdkInt >= (BuildVersionCodes)33)
+			if (Build.VERSION.SdkInt >= BuildVersionCodes.Tiramisu)
 			{
-				Application.Context.RegisterReceiver(this, GetIntentFilter(), ReceiverNotExported);
+				Application.Context.RegisterReceiver(this, GetIntentFilter(), ReceiverFlags.NotExported);
 			}
 			else
 			{

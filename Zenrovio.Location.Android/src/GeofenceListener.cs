@@ -18,18 +18,15 @@ namespace Zenrovio.Location.Android
 		public event EventHandler<StringEventArgs> RegionEntered;
 		public event EventHandler<StringEventArgs> RegionExited;
 
-		// Context.RECEIVER_NOT_EXPORTED, available from API level 33.
-		const ReceiverFlags ReceiverNotExported = (ReceiverFlags)0x4;
-
 		/// <summary>
 		/// Registers itself on construction through the application context, marked not exported
 		/// from API 33.
 		/// </summary>
 		public GeofenceListener()
 		{
-			if (Build.VERSION.SdkInt >= (BuildVersionCodes)33)
+			if (Build.VERSION.SdkInt >= BuildVersionCodes.Tiramisu)
 			{
-				Application.Context.RegisterReceiver(this, GetIntentFilter(), ReceiverNotExported);
+				Application.Context.RegisterReceiver(this, GetIntentFilter(), ReceiverFlags.NotExported);
 			}
 			else
 			{

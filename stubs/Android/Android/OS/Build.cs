@@ -8,7 +8,7 @@ namespace Android.OS
 
         public static class VERSION
         {
-            public static BuildVersionCodes SdkInt => (BuildVersionCodes)33;
+            public static BuildVersionCodes SdkInt => BuildVersionCodes.Tiramisu;
         }
     }
 
