@@ -336,7 +336,7 @@ namespace Zenrovio.Location.Android
 		/// </summary>
 		public void OnAddGeofencesResult(int statusCode, string[] geofenceRequestIds)
 		{
-			if (statusCode == (int)GeofenceStatusCodes.Success)
+			if (statusCode == GeofenceStatusCodes.Success)
 			{
 				lock (_addLock)
 				{				
@@ -355,7 +355,7 @@ namespace Zenrovio.Location.Android
 
 		public void OnRemoveGeofencesByPendingIntentResult(int statusCode, PendingIntent pendingIntent)
 		{
-			if (statusCode != (int)GeofenceStatusCodes.Success)
+			if (statusCode != GeofenceStatusCodes.Success)
 			{
 				InvokeError(AndroidLocationError.CouldNotRemoveGeofence);
 				return;
@@ -372,7 +372,7 @@ namespace Zenrovio.Location.Android
 
 		public void OnRemoveGeofencesByRequestIdsResult(int statusCode, string[] geofenceRequestIds)
 		{
-			if (statusCode != (int)GeofenceStatusCodes.Success)
+			if (statusCode != GeofenceStatusCodes.Success)
 			{
 				InvokeError(AndroidLocationError.CouldNotRemoveGeofence);
 				return;
