@@ -19,7 +19,7 @@ namespace Zenrovio.Location.Android
 		/// </summary>
 		public static bool ServicesConnected(Activity context)
 		{
-			var resultCode = GooglePlayServicesUtil.IsGooglePlayServicesAvailable((Context)context);
+			var resultCode = GooglePlayServicesUtil.IsGooglePlayServicesAvailable(context);
 			if (resultCode == ConnectionResult.Success)
 			{
 				Log.Debug("Geofence Detection", "Google Play services is available.");
