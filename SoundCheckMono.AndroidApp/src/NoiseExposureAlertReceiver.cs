@@ -54,7 +54,7 @@ namespace SoundCheckMono.AndroidApp
         {
             // See https://stackoverflow.com/questions/37939291/android-repetitive-notification-at-given-time-of-day for a better way to set at a specific time daily
             DateTime tomorrow = DateTime.Now.AddDays(1);
-            long timeInterval = TimeInterval(new DateTime(tomorrow.Year, tomorrow.Month, tomorrow.Day, 8, 0, 0));
+            long triggerAtMillis = ToEpochMilliseconds(new DateTime(tomorrow.Year, tomorrow.Month, tomorrow.Day, 8, 0, 0));
 
             AlarmManager alarmManager = context.GetSystemService(Context.AlarmService) as AlarmManager;
 
@@ -63,14 +63,14 @@ namespace SoundCheckMono.AndroidApp
             // mutability flag.
             PendingIntent pendingIntent = PendingIntent.GetBroadcast(context, 0, intent, PendingIntentFlags.OneShot | PendingIntentFlags.Immutable);
 
-            alarmManager.Set(AlarmType.RtcWakeup, timeInterval, pendingIntent);            
+            alarmManager.Set(AlarmType.RtcWakeup, triggerAtMillis, pendingIntent);            
         }
 
         /// <summary>
         /// Turns a local DateTime into epoch milliseconds for AlarmManager: the current Calendar
         /// time plus the gap, e.g. a gap of 14h from 18:00 gives 08:00 tomorrow.
         /// </summary>
-        private static long TimeInterval(DateTime next)
+        private static long ToEpochMilliseconds(DateTime next)
         {
             DateTime current = DateTime.Now;
             TimeSpan timeDiff = next - current;
